@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.AnimationClip and WrapMode: a named clip with a length and events (no curves; the host sets the length).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+    public sealed class AnimationClip : Object
+    {
+        readonly List<AnimationEvent> _events = new List<AnimationEvent>();
+
+        public float length { get; set; }
+        public WrapMode wrapMode { get; set; }
+
+        // A copy, sorted by time, as Unity hands it out.
+        public AnimationEvent[] events
+        {
+            get { return _events.ToArray(); }
+            set { _events.Clear(); if (value != null) foreach (AnimationEvent e in value) AddEvent(e); }
+        }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            AnimationEvent copy = evt.Copy();
+            int i = _events.Count;
+            while (i > 0 && _events[i - 1].time > copy.time) i--;
+            _events.Insert(i, copy);
+        }
+
+        internal List<AnimationEvent> EventList { get { return _events; } }
+    }
+}

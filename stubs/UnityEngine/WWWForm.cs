@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.WWWForm: form fields sent url-encoded in a POST.
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+
+namespace UnityEngine
+{
+    public sealed class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+        }
+
+        public byte[] data
+        {
+            get
+            {
+                StringBuilder sb = new StringBuilder();
+                foreach (KeyValuePair<string, string> pair in _fields)
+                {
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(WebUtility.UrlEncode(pair.Key)).Append('=').Append(WebUtility.UrlEncode(pair.Value));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
+    }
+}
