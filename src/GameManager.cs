@@ -4,10 +4,8 @@ using System;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using PlayerPhysics;
 using IFacebook;
 using PlayHaven;
-using P31RestKit;
 using ItemShop;
 using IAPVerification;
 public class GameManager : MonoBehaviour {
@@ -15,6 +13,7 @@ public class GameManager : MonoBehaviour {
     /// Constants
     ///
     public const string FB_ACCESS_TOKEN_ID  = "FB_ACCESS_TOKEN";
+    public const UserLoginStatus LOGIN_NONE = UserLoginStatus.OFFLINE;
 
     private const int MAX_RANDOM_USER_RETURN    = 1;
 
@@ -386,7 +385,7 @@ public class GameManager : MonoBehaviour {
 
     private void OnApplicationPause(bool paused) {
         if (!paused) {
-            Invoke("QueryAfterPause", 0.1f);
+            Invoke("ForceCoinStoreRefresh", 0.1f);
         }
     }
 

@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 // asynch
 using Async;
-using P31;
-using Prime31;
 using Welderix.Util;
-using TNetSdk;
 
 /// <summary>
 /// Main menu panel: starts a free run, shows player and district rankings, and routes to Google

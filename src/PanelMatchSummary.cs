@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections;
 // asynch
 using Async;
-using P31;
-using Scoring;
 using Welderix.Util;
-using TNetSdk;
 
 /// <summary>
 /// End-of-run summary: score against opponent or best score, coins and materials earned, then menu,

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Prime31;
 
 /// <summary>
 /// Shows one Default-location interstitial per app run and mutes the music while it is up. Both

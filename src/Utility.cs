@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prime31;
 using System.Text.RegularExpressions;
 
 public class Utility 

@@ -1,0 +1,31 @@
+// Stands in for the GreedyGame SDK's float-ad manager: there is never an ad, so nothing is shown.
+using UnityEngine;
+
+namespace GreedyGame.Runtime.Common
+{
+    public class GreedyAdManager
+    {
+        private static GreedyAdManager _instance;
+        public static GreedyAdManager Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new GreedyAdManager();
+                }
+                return _instance;
+            }
+        }
+
+        public void FetchAdHead(string unitId)
+        {
+            Debug.Log("GreedyGame: no float ad for unit " + unitId);
+        }
+
+        public void RemoveAllAdHead()
+        {
+            Debug.Log("GreedyGame: float ads removed");
+        }
+    }
+}
