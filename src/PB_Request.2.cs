@@ -1,6 +1,6 @@
 using System.Collections;
 
-public class PB_Request
+public partial class PB_Request
 {
 	/// <summary>
 	/// Turns the server reply for the current request into a game object. On a server error the
@@ -2679,10 +2679,10 @@ public class PB_Request
 																			else if(r9.Value.ToString()=="is_silhouette")
 																			{
 																				r9.Read();
-																				// is_silhouette is taken only from a Bool token. Its
+																				// is_silhouette is taken only from a Boolean token. Its
 																				// text is "True" or "False", which Convert.ToBoolean
 																				// parses.
-																				if(r9.Token.ToString()=="Bool" && r9.Value != null)
+																				if(r9.Token.ToString()=="Boolean" && r9.Value != null)
 																					tempFriend.is_silhouette = System.Convert.ToBoolean(r9.Value.ToString());
 																			}																			
 																		}

@@ -1,0 +1,57 @@
+/// <summary>
+/// The server calls a PB_Request can make; each names one path of the Playblazer API.
+/// </summary>
+public enum PlayblazerRequest {
+	PB_CREATE_PROFILE,
+	PB_GET_PROFILE,
+	PB_LIST_PROFILES,
+	PB_SET_FB_TOKEN,
+	PB_UPDATE_PROFILE,
+	PB_SET_USER_LOGIN,
+	PB_SET_USER_LOGOUT,
+	PB_GET_NOTIFICATIONS,
+	PB_GET_FRIEND_LIST,
+	PB_GET_RANDOM_PROFILES,
+	PB_SEND_NEW_CHALLENGE,
+	PB_SEND_CHALLENGE_REPLY,
+	PB_CHECK_CHALLENGE_POSSIBLITY,
+	PB_GET_USER_LEADERBOARD,
+	PB_GET_GLOBAL_LEADERBOARD,
+	PB_PUBLISH_MESSAGE,
+	PB_SET_PROFILE_SCORES,
+	PB_REGISTER_DEVICE_TOKEN,
+	PB_UN_REGISTER_DEVICE_TOKEN,
+	PB_GET_CURRENT_TIME,
+	PB_GET_PROFILE_SCORES,
+	PB_POST_NOTIFICATION,
+	PB_GET_LEAGUE_TIME,
+	PB_GET_WALLET_CURRENCY,
+	PB_CREDIT_WALLET_CURRENCY,
+	PB_DEBIT_WALLET_CURRENCY,
+	PB_GET_WEEKLY_RESULTS,
+	PB_DELETE_SESSION,
+	PB_BULK_DELETE_SESSIONS,
+	PB_SEND_GIFT_REQUEST,
+	PB_GET_GIFT_REQUEST_LIST,
+	PB_REPLY_GIFT_REQUEST,
+	PB_MIGRATE_PROFILE,
+}
+
+/// <summary>
+/// Where a PB_Request is: prepared (NONE), sent and waiting for the reply (SENT), or parsed (DONE).
+/// </summary>
+public enum PB_requestState {
+	NONE,
+	SENT,
+	DONE,
+}
+
+/// <summary>
+/// The "type" of a reply table: PB_NO_ERROR for an ok status, else where the failure came from.
+/// </summary>
+public enum PlayblazerRequestError {
+	PB_NO_ERROR			= 0,
+	PB_SERVER_ERROR		= 1,
+	PB_PARSING_ERROR	= 2,
+	PB_NO_DATA_ERROR	= 3,
+}
