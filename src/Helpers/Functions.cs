@@ -8,7 +8,7 @@ namespace Helpers {
 	public class Functions {
 
 		public static void LogMessage(string message) {
-			Welderix.Util.Debug.Log("(logMessage " + Time.time + ") - " + message, Welderix.Util.Debug.Channel.Gameplay);
+			UnityEngine.Debug.Log("(logMessage " + Time.time + ") - " + message);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace Helpers {
 		/// <summary>
 		/// Returns an item with chance weight/total. An empty list gives default(T).
 		/// </summary>
-		public static T Choose<T>(List<T> list, bool useSeed) where T : IWeighted
+		public static T Choose<T>(List<T> list, bool useSeed = true) where T : IWeighted
 		{
 			if (list.Count == 0)
 			{

@@ -1,0 +1,6 @@
+public enum DEVICETYPE
+{
+    HIGH,
+    MEDIUM,
+    LOW
+}

@@ -1,0 +1,6 @@
+public enum LeaderboardStatus
+{
+    READY,
+    SCORE_PENDING,
+    DISTANCE_PENDING
+}

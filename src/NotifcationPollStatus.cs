@@ -1,0 +1,7 @@
+public enum NotifcationPollStatus
+{
+    OFFLINE,
+    READY,
+    PENDING,
+    BLOCK
+}
