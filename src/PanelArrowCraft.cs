@@ -526,7 +526,7 @@ public class PanelArrowCraft : RGUIPanel
             GameManager.SaveData.ArrowCrafting.Remove(blueprint.Type);
             // The arrows are added and the crafting entry removed before the save, so both changes
             // are stored together.
-            GameManager.SaveData.Save(ignoreCooldown:false);
+            GameManager.SaveData.Save(false);
             Refresh();
         }
         else
@@ -548,7 +548,7 @@ public class PanelArrowCraft : RGUIPanel
             Craft.Arrow blueprint = Craft.GetBlueprint(_current.arrow.Type);
             // An instant craft never consumes materials in the shown code.
             GameManager.SaveData.AddArrows(blueprint.Type, blueprint.Value);
-            GameManager.SaveData.Save(ignoreCooldown:false);
+            GameManager.SaveData.Save(false);
 
             UIExplosion.transform.position = _current.transform.position + new Vector3(-0.21875f, 0, -0.15625f);
             UIExplosion.Play();

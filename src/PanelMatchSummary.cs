@@ -269,7 +269,7 @@ public class PanelMatchSummary : RGUIPanel
 			GameManager.MatchmakingStatus != MatchmakingStatus.WAITING_FOR_SEND_REPLY)
 			return false;
 
-		float dist= 0;
+		int dist= 0;
 
 			dist = PlayerController.Instance.playerPhysics.UnitDistance;
 

@@ -199,7 +199,7 @@ public class UIManager : MonoBehaviour
     }
 
     // Houses additional popup functionality
-    private PriorityQueue<PopupData, PopupData.Priority> _popupQueue;
+    private Helpers.PriorityQueue<PopupData, PopupData.Priority> _popupQueue;
     private Stack<PopupData> _popupShelf;
 
     private Welderix.Util.MessageRouter.Handler _messageHandler;
@@ -295,7 +295,7 @@ public class UIManager : MonoBehaviour
             _feStack = new Stack<PanelState>();
             _hudStack = new Stack<PanelState>();
 
-            _popupQueue = new PriorityQueue<PopupData, PopupData.Priority>();
+            _popupQueue = new Helpers.PriorityQueue<PopupData, PopupData.Priority>();
             _popupShelf = new Stack<PopupData>();
 
             GetRelativeBounds();
@@ -576,7 +576,7 @@ public class UIManager : MonoBehaviour
             Destroy(panel.gameObject);
         }
 
-        _popupQueue = new PriorityQueue<PopupData, PopupData.Priority>();
+        _popupQueue = new Helpers.PriorityQueue<PopupData, PopupData.Priority>();
         _popupShelf = new Stack<PopupData>();
     }
 
