@@ -109,8 +109,7 @@ public class GameManager : MonoBehaviour {
     }
     public static MatchmakingStatus MatchmakingStatus {
         get { return _matchmakingStatus; }
-        // The setter ignores the value and always resets to OFFLINE.
-        set { _matchmakingStatus = MatchmakingStatus.OFFLINE; }
+        set { _matchmakingStatus = value; }
     }
 
     public static bool IsMatchmakingAvailable() {
