@@ -74,8 +74,9 @@ public static class Program
                 EngineHost.Run(seconds);
                 return true;
             case "look":
+                // what is on screen: hidden panels and widgets are parked far off to the side
                 foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-                    if (label.enabled) Console.WriteLine(PathOf(label.transform) + ": " + (label.text ?? "").Replace("\n", "\\n"));
+                    if (label.enabled && !string.IsNullOrEmpty(label.text) && Mathf.Abs(label.transform.position.x) < 5000f) Console.WriteLine(PathOf(label.transform) + ": " + (label.text ?? "").Replace("\n", "\\n"));
                 return true;
         }
         return false;

@@ -7,6 +7,13 @@ namespace UnityEngine
     {
         // Trigger pairs overlapping at the last Simulate, keyed by both instance ids.
         static Dictionary<(int, int), (Collider, Collider)> _touching = new Dictionary<(int, int), (Collider, Collider)>();
+        // The layer collision matrix: pairs of layers whose colliders never touch.
+        static readonly bool[,] _ignoreLayers = new bool[32, 32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            _ignoreLayers[layer1, layer2] = _ignoreLayers[layer2, layer1] = ignore;
+        }
 
         static List<Collider> ActiveColliders()
         {
@@ -81,6 +88,7 @@ namespace UnityEngine
                     if (j == i || (bodies[j] != null && (j < i || bodies[j] == bodies[i] || !bodies[j].detectCollisions))) continue;
                     Collider a = colliders[i], b = colliders[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
+                    if (_ignoreLayers[a.gameObject.layer, b.gameObject.layer]) continue;
                     if (!boxes[i].Intersects(boxes[j]) || !a.Overlaps(b)) continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a.GetInstanceID(), b.GetInstanceID()) : (b.GetInstanceID(), a.GetInstanceID());
                     now[key] = (a, b);
