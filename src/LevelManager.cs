@@ -104,7 +104,7 @@ public class LevelManager : MonoBehaviour
         switch (_state)
         {
             case LevelState.PAUSED:
-                isGamePaused = true;
+                isGamePaused = false;
                 Time.timeScale = 1f;
                 AudioManager.Instance.PauseAudio(false);
                 break;
@@ -129,7 +129,7 @@ public class LevelManager : MonoBehaviour
                 }
                 break;
             case LevelState.PAUSED:
-                isGamePaused = false;
+                isGamePaused = true;
                 // A time scale of zero freezes physics and scaled time for as long as the level
                 // stays paused.
                 Time.timeScale = 0f;
