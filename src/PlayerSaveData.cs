@@ -864,6 +864,7 @@ public class PlayerSaveData {
 		// Save to SerialBinary first
 		var saveData = MiniJSON.Json.Serialize(PackObject());
 		SaveStringToBinary(saveData);		
+		if(saveToCloud) SaveStringToCloud(saveData);
 	}
 	
 	public void SaveToCloud() {
