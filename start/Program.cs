@@ -83,7 +83,7 @@ public static class Program
     }
 
     // a touch dragged 200 px from the middle of the screen over four frames
-    static void Swipe(Vector2 direction)
+    public static void Swipe(Vector2 direction)
     {
         Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
         EngineHost.TouchBegin(start);

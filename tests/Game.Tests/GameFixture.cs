@@ -145,15 +145,7 @@ public abstract class GameFixture : IDisposable
     /// <summary>A touch dragged 200 px from the middle of the screen over four frames, as the start does.</summary>
     protected static void Swipe(Vector2 direction)
     {
-        Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
-        EngineHost.TouchBegin(start);
-        EngineHost.Step();
-        for (int i = 1; i <= 4; i++)
-        {
-            EngineHost.TouchMove(start + direction * (50f * i));
-            EngineHost.Step();
-        }
-        EngineHost.TouchEnd(start + direction * 200f);
+        Program.Swipe(direction);
         EngineHost.Step();
     }
 
