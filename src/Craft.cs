@@ -54,6 +54,17 @@ public static class Craft
         public Element[] Elements = new Element[0];
         // Seconds the craft takes.
         public float Delay;
+
+        /// <summary>
+        /// How much of a material the recipe takes (0 if it has none).
+        /// </summary>
+        public int MaterialCount(MaterialType type) {
+            int amount = 0;
+            for (int i = 0; i < Elements.Length; i++) {
+                if (Elements[i].Type == type) amount += Elements[i].Amount;
+            }
+            return amount;
+        }
     }
 
     public class Arrow : Blueprint {

@@ -45,12 +45,6 @@ public class CraftArrowItem : MonoBehaviour
 	// How much of a material one craft takes (0 if the recipe has none):
 	public int MaterialCount(Craft.MaterialType type)
 	{
-		int amount = 0;
-		for(int i = 0, c = _arrow.Elements.Length; i < c; i++)
-		{
-			if(_arrow.Elements[i].Type == type)
-				amount += _arrow.Elements[i].Amount;
-		}
-		return amount;
+		return _arrow.MaterialCount(type);
 	}
 }

@@ -45,12 +45,6 @@ public class CraftAttrbItem : MonoBehaviour
 	// How much of a material the upgrade takes (0 if the recipe has none):
 	public int MaterialCount(Craft.MaterialType type)
 	{
-		int amount = 0;
-		for(int i = 0, c = _attribute.Elements.Length; i < c; i++)
-		{
-			if(_attribute.Elements[i].Type == type)
-				amount += _attribute.Elements[i].Amount;
-		}
-		return amount;
+		return _attribute.MaterialCount(type);
 	}
 }

@@ -7,7 +7,6 @@ using UnityEngine;
 public class CraftProgressBar : MonoBehaviour
 {
 	// Components:
-	public UISprite Background;
 	public UISprite Fill;
 	
 	private float _progress;

@@ -10,8 +10,7 @@ public class DistrictLeaderboardItem : LeaderboardItem
 		// District entries carry no player name; the row is named after the district instead.
 		if(_data != null)
 		{
-			int district = string.IsNullOrEmpty(_data.district) ? -1 : FacebookFriend.ParseDistrict(_data.district);
-			Base.text = district > 0 ? UILoc.Localize("district" + district.ToString("d2")) : UILoc.Localize("panem");
+			Base.text = FacebookFriend.DistrictName(FacebookFriend.ParseDistrict(_data.district));
 		}
 	}
 }

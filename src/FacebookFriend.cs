@@ -8,10 +8,12 @@ public class FacebookFriend
 
     /// <summary>
     /// The district number in a profile's district text ("District 7" or "7" gives 7), or -1
-    /// when it holds none.
+    /// when it holds none or is not set.
     /// </summary>
     public static int ParseDistrict(string district)
     {
+        if (string.IsNullOrEmpty(district)) return -1;
+
         string digits = string.Empty;
         foreach (char c in district)
         {
@@ -20,6 +22,22 @@ public class FacebookFriend
 
         int number;
         return int.TryParse(digits, out number) ? number : -1;
+    }
+
+    /// <summary>
+    /// The district's part of an icon sprite name: "district03", or "capital" for none (0 or -1).
+    /// </summary>
+    public static string DistrictIcon(int district)
+    {
+        return district > 0 ? "district" + district.ToString("d2") : "capital";
+    }
+
+    /// <summary>
+    /// The district's name in the text table, or the capital's for none (0 or -1).
+    /// </summary>
+    public static string DistrictName(int district)
+    {
+        return UILoc.Localize(district > 0 ? "district" + district.ToString("d2") : "panem");
     }
 
     /// <summary>

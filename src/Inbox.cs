@@ -8,22 +8,20 @@ using System.Collections.Generic;
 public static class Inbox
 {
 	/// <summary>
-	/// One message: a localized text (with the friend's or the item's name for {0}), an icon and,
-	/// for a friend, the avatar url. A gift carries the material it gives.
+	/// One message: a localized text (with the friend's or the item's name for {0}) and an icon.
+	/// A gift carries the material it gives.
 	/// </summary>
 	public class Entry
 	{
 		public string key;
 		public string name;
 		public string icon;
-		public string url;
 		public Craft.MaterialType material;
 
 		public Entry(PB_GiftRequest request)
 		{
 			key = "InboxGiftRequest";
 			name = (request.first_name + " " + request.last_name).Trim();
-			url = request.icon_url;
 			icon = "icon_XXS_facebook";
 		}
 
@@ -31,7 +29,6 @@ public static class Inbox
 		{
 			key = "InboxGift";
 			name = (gift.first_name + " " + gift.last_name).Trim();
-			url = gift.icon_url;
 			material = GameManager.GetGift();
 			icon = "icon_XS_material_" + material.ToString().ToLower();
 		}
@@ -39,37 +36,39 @@ public static class Inbox
 		public Entry(TargetManager.ArrowType type)
 		{
 			key = "InboxCraftReady";
-			name = UILoc.Localize(type + "ArrowName");
-			icon = "icon_XS_arrow_" + type.ToString().ToLower();
+			setArrow(type);
 		}
 
 		public Entry(PlayerPhysics.AttributeType type)
 		{
 			key = "InboxCraftReady";
-			name = UILoc.Localize(type + "Name");
-			icon = "icon_XS_" + type.ToString().ToLower();
+			setAttribute(type);
 		}
 
 		public Entry(Craft.Blueprint blueprint)
 		{
 			key = "InboxCraftStarted";
 			if(blueprint is Craft.Arrow)
-			{
-				TargetManager.ArrowType type = ((Craft.Arrow)blueprint).Type;
-				name = UILoc.Localize(type + "ArrowName");
-				icon = "icon_XS_arrow_" + type.ToString().ToLower();
-			}
+				setArrow(((Craft.Arrow)blueprint).Type);
 			else if(blueprint is Craft.Attribute)
-			{
-				PlayerPhysics.AttributeType type = ((Craft.Attribute)blueprint).Type;
-				name = UILoc.Localize(type + "Name");
-				icon = "icon_XS_" + type.ToString().ToLower();
-			}
+				setAttribute(((Craft.Attribute)blueprint).Type);
 		}
 
 		public string text
 		{
 			get { return string.Format(UILoc.Localize(key), name); }
+		}
+
+		private void setArrow(TargetManager.ArrowType type)
+		{
+			name = UILoc.Localize(type + "ArrowName");
+			icon = "icon_XS_arrow_" + type.ToString().ToLower();
+		}
+
+		private void setAttribute(PlayerPhysics.AttributeType type)
+		{
+			name = UILoc.Localize(type + "Name");
+			icon = "icon_XS_" + type.ToString().ToLower();
 		}
 	}
 

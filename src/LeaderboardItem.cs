@@ -83,10 +83,6 @@ public class LeaderboardItem : MonoBehaviour
 		Base.text = _data.name;
 		Score.text = string.Format("{0:n0}", Mathf.Max(_data.score, 0f));
 
-		int district = string.IsNullOrEmpty(_data.district) ? -1 : FacebookFriend.ParseDistrict(_data.district);
-		if(district > 0)
-			Base.iconName = _iconPrefix + "district" + district.ToString("d2");
-		else
-			Base.iconName = _iconPrefix + "capital";
+		Base.iconName = _iconPrefix + FacebookFriend.DistrictIcon(FacebookFriend.ParseDistrict(_data.district));
 	}
 }

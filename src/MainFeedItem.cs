@@ -48,8 +48,7 @@ public class MainFeedItem : MonoBehaviour
 		string turn = UILoc.Localize(_data.Active ? "FeedYourMove" : "FeedTheirMove");
 		Base.text = name + "\n" + turn;
 
-		int district = string.IsNullOrEmpty(_data.profile.district) ? -1 : FacebookFriend.ParseDistrict(_data.profile.district);
-		Base.iconName = "icon_XS_" + (district > 0 ? "district" + district.ToString("d2") : "capital");
+		Base.iconName = "icon_XS_" + FacebookFriend.DistrictIcon(FacebookFriend.ParseDistrict(_data.profile.district));
 		Kill.iconName = "icon_XXS_close";
 	}
 }

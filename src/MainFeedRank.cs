@@ -19,7 +19,7 @@ public class MainFeedRank : MonoBehaviour
 	public void ShowOffline()
 	{
 		Player.text = UILoc.Localize("Offline");
-		District.text = districtName(getDistrict());
+		District.text = FacebookFriend.DistrictName(getDistrict());
 	}
 
 	public void PopulatePlayerData()
@@ -33,7 +33,7 @@ public class MainFeedRank : MonoBehaviour
 	public void PopulateDistrictData()
 	{
 		int district = getDistrict();
-		District.iconName = "icon_S_" + (district > 0 ? "district" + district.ToString("d2") : "capital");
+		District.iconName = "icon_S_" + FacebookFriend.DistrictIcon(district);
 
 		// District entries are named "District N", as in the district leaderboard.
 		PB_Score entry = null;
@@ -41,17 +41,12 @@ public class MainFeedRank : MonoBehaviour
 			entry = Leaderboard.District.Find( (s) => s.district == ("District " + district));
 
 		string rank = (entry != null && entry.rank > 0) ? entry.rank.ToString() : "--";
-		District.text = districtName(district) + "\n" + UILoc.Localize("Rank") + " " + rank;
+		District.text = FacebookFriend.DistrictName(district) + "\n" + UILoc.Localize("Rank") + " " + rank;
 	}
 
 	// The player's district, 0 (the capital) while there is no save data.
 	private int getDistrict()
 	{
 		return GameManager.SaveData != null ? GameManager.SaveData.GetDistrict() : 0;
-	}
-
-	private string districtName(int district)
-	{
-		return district > 0 ? UILoc.Localize("district" + district.ToString("d2")) : UILoc.Localize("panem");
 	}
 }

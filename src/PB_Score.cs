@@ -2,15 +2,8 @@
 /// One leaderboard row: a player (or a district) with its ranks and figures; -1 marks a value
 /// never sent.
 /// </summary>
-public class PB_Score {
-	public string userId;
-	public string mode;
-	public string first_name;
-	public string last_name;
-	public string deviceId;
-	public string fbId;
+public class PB_Score : PB_Identity {
 	public string icon_url;
-	public string district;
 	public int rank = -1;
 	public int rank_friends = -1;
 	public int rank_global = -1;
@@ -21,28 +14,6 @@ public class PB_Score {
 	public float ratio = -1;
 	public float best = -1;
 	public float distance = -1;
-
-	// ------------------------------------------------------------------
-
-	public void setMode() {
-		if(this.deviceId != null && PlayblazerManager.USER_LOGIN_ID == this.deviceId && 
-			PlayblazerManager.USER_LOGIN_MODE == "guest")/* guest user - draw data */ {
-			this.userId = this.deviceId;
-			this.mode = "guest";
-		} else if(this.fbId != null && PlayblazerManager.USER_LOGIN_ID == this.fbId && 
-			PlayblazerManager.USER_LOGIN_MODE == "fb")/* fb user - draw data */ {
-			this.userId = this.fbId;
-			this.mode = "fb";
-		} else/* no user specified - draw data */ {
-			if(this.fbId != null) {
-				this.userId = this.fbId;
-				this.mode = "fb";
-			} else if(this.deviceId != null) {
-				this.userId = this.deviceId;
-				this.mode = "guest";
-			}
-		}
-	}
 
 	// ------------------------------------------------------------------
 

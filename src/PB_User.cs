@@ -2,15 +2,8 @@
 /// One player of a session or of a weekly result list; -1 in the numbers and null in the
 /// references mark a value never sent.
 /// </summary>
-public class PB_User {
-	public string userId;
-	public string mode;
-	public string first_name;
-	public string last_name;
-	public string deviceId;
-	public string fbId;
+public class PB_User : PB_Identity {
 	public string email;
-	public string district;
 	public string icon_url;
 	public string state;
 	public int level = -1;
@@ -22,7 +15,6 @@ public class PB_User {
 	public float rp = -1;
 	public int session_score = -1;
 	public int yourSessScore = -1;
-	public PB_RoundScore roundScore = null;
 	public System.Collections.Hashtable extras = null;
 
 	// ------------------------------------------------------------------
@@ -41,7 +33,7 @@ public class PB_User {
 	}
 
 	/// <summary>
-	/// Keeps a copy of this user's round, merging names and ids as for a session score.
+	/// Takes the names and ids of this user's round, merged as for a session score.
 	/// </summary>
 	public void copyUser(PB_RoundScore round) {
 		if(round == null) {
@@ -49,10 +41,6 @@ public class PB_User {
 		}
 		copyIdentity(round.userId, round.mode, round.first_name, round.last_name,
 			round.deviceId, round.fbId, round.email, round.district);
-		if(this.roundScore == null) {
-			this.roundScore = new PB_RoundScore();
-		}
-		this.roundScore.copy(round);
 	}
 
 	private void copyIdentity(string userId, string mode, string first_name, string last_name,
@@ -80,28 +68,6 @@ public class PB_User {
 		}
 		if(district != null) {
 			this.district = string.Empty + district;
-		}
-	}
-
-	// ------------------------------------------------------------------
-
-	public void setMode() {
-		if(this.deviceId != null && PlayblazerManager.USER_LOGIN_ID == this.deviceId && 
-			PlayblazerManager.USER_LOGIN_MODE == "guest")/* guest user - draw data */ {
-			this.userId = this.deviceId;
-			this.mode = "guest";
-		} else if(this.fbId != null && PlayblazerManager.USER_LOGIN_ID == this.fbId && 
-			PlayblazerManager.USER_LOGIN_MODE == "fb")/* fb user - draw data */ {
-			this.userId = this.fbId;
-			this.mode = "fb";
-		} else/* no user specified - draw data */ {
-			if(this.fbId != null) {
-				this.userId = this.fbId;
-				this.mode = "fb";
-			} else if(this.deviceId != null) {
-				this.userId = this.deviceId;
-				this.mode = "guest";
-			}
 		}
 	}
 }

@@ -108,8 +108,7 @@ public class PanelFriends : RGUIPanel
 		}
 		else
 		{
-			int district = string.IsNullOrEmpty(friend.district) ? -1 : FacebookFriend.ParseDistrict(friend.district);
-			item.iconName = "icon_XS_" + (district > 0 ? "district" + district.ToString("d2") : "capital");
+			item.iconName = "icon_XS_" + FacebookFriend.DistrictIcon(FacebookFriend.ParseDistrict(friend.district));
 		}
 	}
 

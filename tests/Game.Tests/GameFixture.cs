@@ -61,10 +61,8 @@ public abstract class GameFixture : IDisposable
     /// <summary>A new data folder holding a returning player's save, a new device, and the game's state as at process start.</summary>
     protected void Fresh(string device = null)
     {
-        DataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(DataPath);
+        DataPath = RulesGame.NewDataPath();
         _folders.Add(DataPath);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("DEVICE_ID", device ?? "device-" + Guid.NewGuid().ToString("N").Substring(0, 12));
         Restart(false);
         // a returning player: the first-run flow and the tutorials done, so the game logs in on its own

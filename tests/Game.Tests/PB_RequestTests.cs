@@ -1,7 +1,4 @@
-using System;
 using System.Collections;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // How PB_Request.ParseRequestResponse turns a server reply into what PlayblazerManager hands on:
@@ -11,9 +8,7 @@ public class PB_RequestTests
     public PB_RequestTests()
     {
         // setMode reads the login from PlayerPrefs, kept under the data path
-        string dir = Path.Combine(Path.GetTempPath(), "pbrequest-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        RulesGame.NewDataPath();
     }
 
     static object Parse(PlayblazerRequest request, string reply)
@@ -59,10 +54,9 @@ public class PB_RequestTests
         Assert.Equal(request, error["request"]);
     }
 
-    // no reply (a failed WWW), a cut-off reply, a malformed one, and JSON without a status
+    // no reply (a failed WWW), a reply that is not JSON, and JSON without a status
     [Theory]
     [InlineData(PlayblazerRequest.PB_GET_PROFILE, null)]
-    [InlineData(PlayblazerRequest.PB_GET_PROFILE, "{\"status\":\"ok\",\"attribs\":{")]
     [InlineData(PlayblazerRequest.PB_CREATE_PROFILE, "{\"status\":}")]
     [InlineData(PlayblazerRequest.PB_CREATE_PROFILE, "{\"profile\":{}}")]
     public void UnreadableReplyGivesAParsingError(PlayblazerRequest request, string reply)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,9 +9,7 @@ public class SaveDataTests
 {
     public SaveDataTests()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "savedata-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        RulesGame.NewDataPath();
         LiveTuning.SetDefaultValues();
     }
 

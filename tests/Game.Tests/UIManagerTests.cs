@@ -10,11 +10,18 @@ using Xunit;
 // offline), moved to a scene the way the game moves: UIManager.LoadLevel.
 public static class RulesGame
 {
-    public static void Start(string scene)
+    /// <summary>A new, empty data folder (save, PlayerPrefs, caches) for the game; its path.</summary>
+    public static string NewDataPath()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        return dir;
+    }
+
+    public static void Start(string scene)
+    {
+        NewDataPath();
         EngineHost.Reset();
         TcpListener unused = new TcpListener(IPAddress.Loopback, 0);
         unused.Start();
