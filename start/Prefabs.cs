@@ -62,9 +62,7 @@ public static class Prefabs
     static GameObject BuildAudioSource()
     {
         GameObject go = new GameObject("AudioManagerSource");
-        AudioSource source = go.AddComponent<AudioSource>();
-        source.playOnAwake = false;
-        go.AddComponent<AudioManagerSource>().audioSource = source;
+        go.AddComponent<AudioManagerSource>().audioSource = go.AddComponent<AudioSource>();
         return go;
     }
 

@@ -76,7 +76,7 @@ public static class Program
             case "look":
                 // what is on screen: hidden panels and widgets are parked far off to the side
                 foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-                    if (label.enabled && !string.IsNullOrEmpty(label.text) && Mathf.Abs(label.transform.position.x) < 5000f) Console.WriteLine(PathOf(label.transform) + ": " + (label.text ?? "").Replace("\n", "\\n"));
+                    if (label.enabled && !string.IsNullOrEmpty(label.text) && Mathf.Abs(label.transform.position.x) < 5000f) Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
                 return true;
         }
         return false;

@@ -39,7 +39,7 @@ public static class Scenes
     {
         GameObject root = new GameObject("UI Root");
         GameObject camera = Child(root, "Camera");
-        camera.AddComponent<Camera>().orthographic = true;
+        camera.AddComponent<Camera>();
         camera.AddComponent<UICamera>();
         root.AddComponent<UIRoot>().manualHeight = 1280;
         root.AddComponent<AtlasSwapper>();

@@ -29,20 +29,14 @@ public class UIRoot : MonoBehaviour
     public int manualHeight = 720;
 }
 
-/// <summary>Places its children in cells, in child order (or by name when sorted).</summary>
+/// <summary>Places its active children in a row of cells, in child order (NGUI's default arrangement).</summary>
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine = 0;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
-    public bool repositionNow = false;
-    public bool sorted = false;
-    public bool hideInactive = true;
 
     private bool _started;
+    private bool _repositionNow;
 
     /// <summary>How many children take a cell now.</summary>
     public int ActiveCount { get { return children().Count; } }
@@ -55,9 +49,9 @@ public class UIGrid : MonoBehaviour
 
     void Update()
     {
-        if (repositionNow)
+        if (_repositionNow)
         {
-            repositionNow = false;
+            _repositionNow = false;
             Reposition();
         }
     }
@@ -67,23 +61,15 @@ public class UIGrid : MonoBehaviour
     {
         if (!_started)
         {
-            repositionNow = true;
+            _repositionNow = true;
             return;
         }
 
-        int x = 0, y = 0;
+        int x = 0;
         foreach (Transform t in children())
         {
-            float depth = t.localPosition.z;
-            t.localPosition = (arrangement == Arrangement.Horizontal)
-                ? new Vector3(cellWidth * x, -cellHeight * y, depth)
-                : new Vector3(cellWidth * y, -cellHeight * x, depth);
-
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                ++y;
-            }
+            t.localPosition = new Vector3(cellWidth * x, 0f, t.localPosition.z);
+            x++;
         }
     }
 
@@ -94,30 +80,24 @@ public class UIGrid : MonoBehaviour
         for (int i = 0; i < myTrans.childCount; ++i)
         {
             Transform t = myTrans.GetChild(i);
-            if (t != null && (!hideInactive || t.gameObject.activeSelf)) list.Add(t);
+            if (t.gameObject.activeSelf) list.Add(t);
         }
-        if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
         return list;
     }
 }
 
 /// <summary>
-/// Moves a clipped panel's content: dragging moves the content while the clip area stays put on
-/// screen (the clip range shifts the other way); releasing pulls it back inside the bounds.
+/// Moves a clipped panel's content vertically: the content moves while the clip area stays put on
+/// screen (the clip range shifts the other way). Nothing here drags it (the host only clicks), so
+/// it is never held and no drag finishes.
 /// </summary>
 public class UIDraggablePanel : MonoBehaviour
 {
     public delegate void OnDragFinished();
 
-    public bool restrictWithinPanel = true;
-    /// <summary>Which axes a drag moves along (vertical only by default).</summary>
-    public Vector3 scale = new Vector3(0f, 1f, 0f);
-    /// <summary>Where ResetPosition puts the content: 0,0 = its top-left at the clip area's top-left.</summary>
-    public Vector2 relativePositionOnReset = Vector2.zero;
     public OnDragFinished onDragFinished;
 
     private UIPanel _panel;
-    private bool _pressed;
 
     public UIPanel panel
     {
@@ -132,29 +112,10 @@ public class UIDraggablePanel : MonoBehaviour
         }
     }
 
-    public bool isPressed { get { return _pressed; } }
+    public bool isPressed { get { return false; } }
 
     /// <summary>Bounds of the content's widgets in the panel's local space.</summary>
-    public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
-
-    /// <summary>A touch went down on (true) or up from (false) the content.</summary>
-    public void Press(bool pressed)
-    {
-        _pressed = pressed;
-        if (!pressed)
-        {
-            if (restrictWithinPanel) RestrictWithinBounds(false);
-            if (onDragFinished != null) onDragFinished();
-        }
-    }
-
-    /// <summary>The held touch moved by delta (local units).</summary>
-    public void Drag(Vector2 delta)
-    {
-        if (!_pressed) return;
-        Vector3 d = delta;
-        MoveRelative(new Vector3(d.x * scale.x, d.y * scale.y, 0f));
-    }
+    public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform); } }
 
     /// <summary>Moves the content back inside the clip area; true if it had to move. The stand-in has no spring, so it always moves at once.</summary>
     public bool RestrictWithinBounds(bool instant)
@@ -169,21 +130,18 @@ public class UIDraggablePanel : MonoBehaviour
         return false;
     }
 
-    /// <summary>Puts the content at relativePositionOnReset within its bounds.</summary>
+    /// <summary>Puts the top of the content at the top of the clip area.</summary>
     public void ResetPosition()
     {
         Bounds b = bounds;
         if (b.min.x == b.max.x || b.min.y == b.max.y) return;
 
         Vector4 cr = panel.clipRange;
-        float hx = cr.z * 0.5f;
-        float hy = cr.w * 0.5f;
-        float ox = Mathf.Lerp(b.min.x + hx, b.max.x - hx, relativePositionOnReset.x);
-        float oy = Mathf.Lerp(b.max.y - hy, b.min.y + hy, relativePositionOnReset.y);
+        float ox = b.min.x + cr.z * 0.5f;
+        float oy = b.max.y - cr.w * 0.5f;
 
         Vector3 pos = transform.localPosition;
-        if (scale.x != 0f) pos.x += cr.x - ox;
-        if (scale.y != 0f) pos.y += cr.y - oy;
+        pos.y += cr.y - oy;
         transform.localPosition = pos;
 
         cr.x = ox;
@@ -208,22 +166,15 @@ public class UIScrollBar : MonoBehaviour
 }
 
 /// <summary>
-/// Slider: the foreground is scaled along the slider's direction to the value; with numberOfSteps
-/// the value snaps to that many steps. Changes are reported to onValueChange.
+/// Slider: the foreground is scaled along x to the value; with numberOfSteps the value snaps to
+/// that many steps.
 /// </summary>
 public class UISlider : MonoBehaviour
 {
-    public enum Direction { Horizontal, Vertical }
-
-    public delegate void OnValueChange(float val);
-
     public Transform foreground;
-    public Direction direction = Direction.Horizontal;
     public int numberOfSteps = 0;
-    /// <summary>The foreground's scale at full value (taken from the foreground on first use).</summary>
-    public Vector2 fullSize = Vector2.zero;
-    public OnValueChange onValueChange;
 
+    private Vector2 _fullSize;      // the foreground's scale at full value, taken from it on first use
     private float _rawValue = 1f;
     private bool _initDone;
     private bool _pressed;
@@ -238,19 +189,18 @@ public class UISlider : MonoBehaviour
             if (numberOfSteps > 1) val = Mathf.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1);
             return val;
         }
-        set { set(value, false, false); }
     }
 
     /// <summary>Redraws the foreground for the current value.</summary>
     public void ForceUpdate()
     {
-        set(_rawValue, true, false);
+        set(_rawValue, true);
     }
 
-    /// <summary>Sets the value and redraws without reporting the change.</summary>
+    /// <summary>Sets the value and redraws.</summary>
     public void SetSilent(float value)
     {
-        set(value, false, true);
+        set(value, false);
     }
 
     void OnPress(bool pressed)
@@ -258,12 +208,12 @@ public class UISlider : MonoBehaviour
         _pressed = pressed;
     }
 
-    private void set(float input, bool force, bool silent)
+    private void set(float input, bool force)
     {
         if (!_initDone)
         {
             _initDone = true;
-            if (foreground != null && fullSize == Vector2.zero) fullSize = foreground.localScale;
+            if (foreground != null) _fullSize = foreground.localScale;
         }
 
         float val = Mathf.Clamp01(input);
@@ -273,18 +223,12 @@ public class UISlider : MonoBehaviour
         _rawValue = val;
         float nextStep = sliderValue;
 
-        if (force || prevStep != nextStep)
+        if ((force || prevStep != nextStep) && foreground != null)
         {
-            if (foreground != null)
-            {
-                Vector3 scale = fullSize;
-                scale.z = foreground.localScale.z;
-                if (direction == Direction.Horizontal) scale.x *= nextStep;
-                else scale.y *= nextStep;
-                foreground.localScale = scale;
-            }
-
-            if (!silent && onValueChange != null) onValueChange(nextStep);
+            Vector3 scale = _fullSize;
+            scale.z = foreground.localScale.z;
+            scale.x *= nextStep;
+            foreground.localScale = scale;
         }
     }
 }

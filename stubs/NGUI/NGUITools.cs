@@ -1,4 +1,4 @@
-// Stands in for NGUI 2.x's NGUITools and NGUIMath: adding children and widget colliders, pivot offsets, widget bounds and rectangle constraints.
+// Stands in for NGUI 2.x's NGUITools and NGUIMath: adding children and widget colliders, widget bounds and rectangle constraints.
 using UnityEngine;
 
 public static class NGUITools
@@ -19,7 +19,7 @@ public static class NGUITools
         return go;
     }
 
-    /// <summary>Gives go a trigger BoxCollider covering its widgets, in front of them.</summary>
+    /// <summary>Gives go a trigger BoxCollider covering its widgets (no widget here has a depth to put it in front of).</summary>
     public static BoxCollider AddWidgetCollider(GameObject go)
     {
         if (go == null) return null;
@@ -27,51 +27,20 @@ public static class NGUITools
         BoxCollider box = go.GetComponent<BoxCollider>();
         if (box == null) box = go.AddComponent<BoxCollider>();
 
-        int depth = CalculateNextDepth(go);
         Bounds b = NGUIMath.CalculateRelativeWidgetBounds(go.transform);
         box.isTrigger = true;
-        box.center = b.center + new Vector3(0f, 0f, -depth * 0.25f);
+        box.center = b.center;
         box.size = new Vector3(b.size.x, b.size.y, 0f);
         return box;
-    }
-
-    /// <summary>One more than the highest depth of the widgets under go.</summary>
-    public static int CalculateNextDepth(GameObject go)
-    {
-        int depth = -1;
-        foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>())
-        {
-            depth = Mathf.Max(depth, w.depth);
-        }
-        return depth + 1;
     }
 }
 
 public static class NGUIMath
 {
-    /// <summary>Offset of a widget's top-left corner from its pivot, as a fraction of its size (y up).</summary>
-    public static Vector2 GetPivotOffset(UIWidget.Pivot pv)
+    /// <summary>Bounds, in root's local space, of the active widgets at and under root (zero when there are none).</summary>
+    public static Bounds CalculateRelativeWidgetBounds(Transform root)
     {
-        Vector2 v = Vector2.zero;
-
-        if (pv == UIWidget.Pivot.Top || pv == UIWidget.Pivot.Center || pv == UIWidget.Pivot.Bottom) v.x = -0.5f;
-        else if (pv == UIWidget.Pivot.TopRight || pv == UIWidget.Pivot.Right || pv == UIWidget.Pivot.BottomRight) v.x = -1f;
-
-        if (pv == UIWidget.Pivot.Left || pv == UIWidget.Pivot.Center || pv == UIWidget.Pivot.Right) v.y = 0.5f;
-        else if (pv == UIWidget.Pivot.BottomLeft || pv == UIWidget.Pivot.Bottom || pv == UIWidget.Pivot.BottomRight) v.y = 1f;
-
-        return v;
-    }
-
-    public static Bounds CalculateRelativeWidgetBounds(Transform trans)
-    {
-        return CalculateRelativeWidgetBounds(trans, trans);
-    }
-
-    /// <summary>Bounds, in root's local space, of the active widgets at and under child (zero when there are none).</summary>
-    public static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child)
-    {
-        UIWidget[] widgets = child.GetComponentsInChildren<UIWidget>();
+        UIWidget[] widgets = root.GetComponentsInChildren<UIWidget>();
         if (widgets.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
 
         Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);

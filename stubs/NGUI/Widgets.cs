@@ -14,7 +14,6 @@ public class UIWidget : MonoBehaviour
 
     private Color _color = Color.white;
     private Pivot _pivot = Pivot.Center;
-    private int _depth;
 
     public Color color { get { return _color; } set { _color = value; } }
 
@@ -26,10 +25,22 @@ public class UIWidget : MonoBehaviour
 
     public Pivot pivot { get { return _pivot; } set { _pivot = value; } }
 
-    public int depth { get { return _depth; } set { _depth = value; } }
+    /// <summary>Offset of the widget's top-left corner from its pivot, as a fraction of its size (y up).</summary>
+    public Vector2 pivotOffset
+    {
+        get
+        {
+            Vector2 v = Vector2.zero;
 
-    /// <summary>Where the pivot sits on the widget, as a fraction of its size (see NGUIMath).</summary>
-    public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(_pivot); } }
+            if (_pivot == Pivot.Top || _pivot == Pivot.Center || _pivot == Pivot.Bottom) v.x = -0.5f;
+            else if (_pivot == Pivot.TopRight || _pivot == Pivot.Right || _pivot == Pivot.BottomRight) v.x = -1f;
+
+            if (_pivot == Pivot.Left || _pivot == Pivot.Center || _pivot == Pivot.Right) v.y = 0.5f;
+            else if (_pivot == Pivot.BottomLeft || _pivot == Pivot.Bottom || _pivot == Pivot.BottomRight) v.y = 1f;
+
+            return v;
+        }
+    }
 
     /// <summary>Size in local units before the transform's scale; sprites and textures are 1x1.</summary>
     public virtual Vector2 relativeSize { get { return Vector2.one; } }
@@ -60,12 +71,6 @@ public class UILabel : UIWidget
 
     /// <summary>Most lines shown (0 = unlimited); lines past it are dropped.</summary>
     public int maxLineCount { get { return _maxLineCount; } set { _maxLineCount = value; } }
-
-    public bool multiLine
-    {
-        get { return _maxLineCount != 1; }
-        set { _maxLineCount = value ? 0 : 1; }
-    }
 
     /// <summary>The text as printed: "\n" escapes turned into line breaks, wrapped and cut.</summary>
     public string processedText
@@ -143,21 +148,18 @@ public class UILabel : UIWidget
 /// <summary>Sprite widget: names a sprite of its atlas.</summary>
 public class UISprite : UIWidget
 {
-    private UIAtlas _atlas;
     private string _spriteName;
     private float _fillAmount = 1f;
-
-    public UIAtlas atlas { get { return _atlas; } set { _atlas = value; } }
 
     public string spriteName { get { return _spriteName; } set { _spriteName = value; } }
 
     /// <summary>How much of a filled sprite shows, 0..1.</summary>
     public float fillAmount { get { return _fillAmount; } set { _fillAmount = Mathf.Clamp01(value); } }
 
-    /// <summary>The atlas entry of spriteName, or null when there is no atlas or no such sprite.</summary>
+    /// <summary>The atlas entry of spriteName: none, as no sprite here is given an atlas.</summary>
     public UIAtlas.Sprite GetAtlasSprite()
     {
-        return _atlas != null ? _atlas.GetSprite(_spriteName) : null;
+        return null;
     }
 }
 
@@ -170,32 +172,15 @@ public class UITexture : UIWidget
 }
 
 /// <summary>
-/// A sprite sheet: the named rectangles of its texture. A replacement atlas (set when atlases are
-/// swapped for the screen's resolution) answers in its place.
+/// A sprite sheet; it holds the replacement atlas set when atlases are swapped for the screen's
+/// resolution.
 /// </summary>
 public class UIAtlas : MonoBehaviour
 {
     public class Sprite
     {
-        public string name = "";
-        public Rect outer = new Rect(0f, 0f, 1f, 1f);
-        public Rect inner = new Rect(0f, 0f, 1f, 1f);
+        public Rect outer;
     }
 
-    private UIAtlas _replacement;
-
-    public List<Sprite> spriteList = new List<Sprite>();
-
-    public UIAtlas replacement { get { return _replacement; } set { _replacement = value != this ? value : null; } }
-
-    public Sprite GetSprite(string name)
-    {
-        if (_replacement != null) return _replacement.GetSprite(name);
-        if (string.IsNullOrEmpty(name)) return null;
-        foreach (Sprite s in spriteList)
-        {
-            if (s.name == name) return s;
-        }
-        return null;
-    }
+    public UIAtlas replacement { get; set; }
 }

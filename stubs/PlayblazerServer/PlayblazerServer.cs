@@ -28,11 +28,10 @@ public class PlayblazerServer
 
     class Profile
     {
-        public string Mode, Id, LoginStatus = "offline", FbToken;
+        public string Mode, Id, LoginStatus = "offline";
         public Dictionary<string, string> Attribs = new Dictionary<string, string>();
         public int Level = 1, Played, Wins, Losses;
         public double Xp, Hp, Rp, LevelCompletion, Best, Distance, Currency;
-        public HashSet<string> PushTokens = new HashSet<string>();
         public List<JsonObject> Inbox = new List<JsonObject>();
         public string Attr(string key) => Attribs.TryGetValue(key, out string v) ? v : null;
     }
@@ -73,7 +72,6 @@ public class PlayblazerServer
     readonly Random _random = new Random();
     int _nextId;
     HttpListener _listener;
-    Thread _thread;
 
     public static void Main()
     {
@@ -95,13 +93,14 @@ public class PlayblazerServer
             ("POST profile/{mode}/{id}/login", q => { User(q).LoginStatus = "online"; return Ok(); }),
             ("POST profile/{mode}/{id}/logout", q => { User(q).LoginStatus = "offline"; return Ok(); }),
             ("POST profile/{mode}/{id}/migrate", Migrate),
-            ("POST social/graph/{mode}/{id}/token", q => { User(q).FbToken = Need(q, "token"); return Ok(); }),
+            ("POST social/graph/{mode}/{id}/token", q => { User(q); Need(q, "token"); return Ok(); }),
             ("POST social/graph/{mode}/{id}", FriendList),
             ("POST social/publish/{mode}/{id}/post", q => { User(q); return Ok(); }),
             ("POST notifications/{mode}/{id}", Notifications),
             ("POST notifications/{mode}/{id}/post", q => { User(q).Inbox.Add(new JsonObject { ["msg"] = Need(q, "msg") }); return Ok(); }),
-            ("POST notifications/push/{mode}/{id}/register", q => { User(q).PushTokens.Add(Need(q, "device_id")); return Ok(); }),
-            ("POST notifications/push/{mode}/{id}/unregister", q => { User(q).PushTokens.Clear(); return Ok(); }),
+            // nothing is ever pushed, so the device is not kept
+            ("POST notifications/push/{mode}/{id}/register", q => { User(q); Need(q, "device_id"); return Ok(); }),
+            ("POST notifications/push/{mode}/{id}/unregister", q => { User(q); return Ok(); }),
             ("POST lobby/{mode}/{id}/random", RandomProfiles),
             ("POST session/challenge/{mode}/{id}/check", CheckChallenge),
             ("POST session/challenge/{mode}/{id}/new", NewChallenge),
@@ -129,15 +128,7 @@ public class PlayblazerServer
         _listener = new HttpListener();
         _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         _listener.Start();
-        _thread = new Thread(Loop) { IsBackground = true, Name = "PlayblazerServer" };
-        _thread.Start();
-    }
-
-    public void Stop()
-    {
-        _listener.Stop();
-        _listener.Close();
-        _thread.Join();
+        new Thread(Loop) { IsBackground = true, Name = "PlayblazerServer" }.Start();
     }
 
     void Loop()
@@ -712,6 +703,19 @@ public class PlayblazerServer
         (kind.EndsWith("-decr") ? players.OrderBy(p => Metric(p, kind)) : players.OrderByDescending(p => Metric(p, kind)))
             .ThenBy(p => p.Mode + "/" + p.Id).ToList();
 
+    // the ranked players from start, at most limit of them, each with its attribs
+    static JsonArray Rows(List<Profile> ranked, int start, int limit)
+    {
+        JsonArray rows = new JsonArray();
+        for (int i = start; i < ranked.Count && i < start + limit; i++)
+        {
+            JsonObject row = Row(ranked[i], i + 1);
+            row["user"] = new JsonObject { ["attribs"] = Attribs(ranked[i], false) };
+            rows.Add(row);
+        }
+        return rows;
+    }
+
     JsonObject UserLeaderboard(Req q)
     {
         Profile me = User(q);
@@ -725,13 +729,7 @@ public class PlayblazerServer
         you.Remove("rank");
         you["rank_global"] = all.IndexOf(me) + 1;
         you["rank_friends"] = friends.IndexOf(me) + 1;
-        JsonArray global = new JsonArray(), friendRows = new JsonArray();
-        for (int i = start; i < all.Count && i < start + limit; i++)
-        {
-            JsonObject row = Row(all[i], i + 1);
-            row["user"] = new JsonObject { ["attribs"] = Attribs(all[i], false) };
-            global.Add(row);
-        }
+        JsonArray friendRows = new JsonArray();
         for (int i = start; i < friends.Count && i < start + limit; i++)
         {
             Profile f = friends[i];
@@ -745,7 +743,7 @@ public class PlayblazerServer
             Put(row, "district", f.Attr("district"));
             friendRows.Add(row);
         }
-        JsonObject board = new JsonObject { ["you"] = you, ["global"] = global, ["friends"] = friendRows };
+        JsonObject board = new JsonObject { ["you"] = you, ["global"] = Rows(all, start, limit), ["friends"] = friendRows };
         return With(Ok(), "leaderboards", new JsonObject { [kind] = board });
     }
 
@@ -778,15 +776,7 @@ public class PlayblazerServer
         else
         {
             string kind = BoardKind(type);
-            List<Profile> all = Rank(_profiles.Values, kind);
-            JsonArray rows = new JsonArray();
-            for (int i = start; i < all.Count && i < start + limit; i++)
-            {
-                JsonObject row = Row(all[i], i + 1);
-                row["user"] = new JsonObject { ["attribs"] = Attribs(all[i], false) };
-                rows.Add(row);
-            }
-            boards[kind] = new JsonObject { ["all"] = rows };
+            boards[kind] = new JsonObject { ["all"] = Rows(Rank(_profiles.Values, kind), start, limit) };
         }
         return With(Ok(), "leaderboards", boards);
     }

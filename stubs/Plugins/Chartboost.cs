@@ -66,6 +66,5 @@ namespace ChartboostSDK
 
     public enum CBClickError
     {
-        Internal
     }
 }

@@ -14,20 +14,9 @@ namespace IFacebook
         public static event Action fbUserLoginWithoutReAuth;
         public static event Action appRequestFailed;
 
-        private static FacebookLogin _instance;
-        public static FacebookLogin Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new FacebookLogin();
-                }
-                return _instance;
-            }
-        }
+        public static readonly FacebookLogin Instance = new FacebookLogin();
 
-        private string _userId;
+        private static string _userId;
 
         public string AccessToken
         {
@@ -63,12 +52,12 @@ namespace IFacebook
 
         public static bool isUserLoggedIn()
         {
-            return Instance._userId != null;
+            return _userId != null;
         }
 
         public static string GetFB_ID()
         {
-            return Instance._userId;
+            return _userId;
         }
     }
 }

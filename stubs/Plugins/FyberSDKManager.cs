@@ -4,18 +4,7 @@ using UnityEngine;
 
 public class FyberSDKManager
 {
-    private static FyberSDKManager _instance;
-    public static FyberSDKManager Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = new FyberSDKManager();
-            }
-            return _instance;
-        }
-    }
+    public static readonly FyberSDKManager Instance = new FyberSDKManager();
 
     public void launchOfferWall()
     {

@@ -16,9 +16,4 @@ public static class GPGManager
     {
         if (authenticationFailedEvent != null) authenticationFailedEvent(error);
     }
-
-    internal static void userSignedOut()
-    {
-        if (userSignedOutEvent != null) userSignedOutEvent();
-    }
 }

@@ -5,18 +5,7 @@ namespace GreedyGame.Runtime.Common
 {
     public class GreedyAdManager
     {
-        private static GreedyAdManager _instance;
-        public static GreedyAdManager Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new GreedyAdManager();
-                }
-                return _instance;
-            }
-        }
+        public static readonly GreedyAdManager Instance = new GreedyAdManager();
 
         public void FetchAdHead(string unitId)
         {

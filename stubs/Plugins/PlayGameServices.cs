@@ -29,13 +29,6 @@ public static class PlayGameServices
         return _playerId != null;
     }
 
-    public static void signOut()
-    {
-        _playerId = null;
-        Debug.Log("Google Play Games: signed out");
-        GPGManager.userSignedOut();
-    }
-
     public static void showAchievements()
     {
         Debug.Log("Google Play Games: achievements unlocked: " + string.Join(", ", _unlocked));

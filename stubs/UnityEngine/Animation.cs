@@ -1,23 +1,16 @@
-// Stand-in for UnityEngine.Animation (legacy), PlayMode and QueueMode: named clip states that play, fade, queue and fire their events.
+// Stand-in for UnityEngine.Animation (legacy): named clip states that play, fade, queue and fire their events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-
     public sealed class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> _states = new List<AnimationState>();
-        bool _used;     // something was played or stopped, so playAutomatically has nothing to do
+        bool _used;     // something was played or stopped, so the default clip does not start by itself
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
         public bool animatePhysics { get; set; }
 
         public AnimationState this[string name]
@@ -26,15 +19,6 @@ namespace UnityEngine
             {
                 foreach (AnimationState s in _states) if (s.name == name) return s;
                 return null;
-            }
-        }
-
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (AnimationState s in _states) if (s.enabled) return true;
-                return false;
             }
         }
 
@@ -58,68 +42,27 @@ namespace UnityEngine
             return s != null ? s.clip : null;
         }
 
-        public int GetClipCount()
-        {
-            int n = 0;
-            foreach (AnimationState s in _states) if (s._source == null) n++;
-            return n;
-        }
-
         public IEnumerator GetEnumerator() { return _states.ToArray().GetEnumerator(); }
 
-        // There are no curves to apply.
-        public void Sample() { }
-
-        public bool Play() { return clip != null && Play(clip.name); }
-
-        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation)
         {
             _used = true;
             AnimationState state = Find(animation);
             if (state == null) return false;
-            PlayState(state, 0f, mode);
+            PlayState(state, 0f);
             return true;
         }
 
-        public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
-
-        public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode)
+        public void CrossFade(string animation, float fadeLength)
         {
             _used = true;
             AnimationState state = Find(animation);
-            if (state != null) PlayState(state, fadeLength, mode);
+            if (state != null) PlayState(state, fadeLength);
         }
 
-        public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
+        public AnimationState PlayQueued(string animation) { return Queue(animation, 0f); }
 
-        public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
-
-        public void Blend(string animation, float targetWeight, float fadeLength)
-        {
-            _used = true;
-            AnimationState state = Find(animation);
-            if (state == null) return;
-            if (!state.enabled) Begin(state);
-            FadeTo(state, targetWeight, fadeLength, false);
-        }
-
-        public AnimationState PlayQueued(string animation) { return Queue(animation, 0f, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue) { return Queue(animation, 0f, queue, PlayMode.StopSameLayer); }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) { return Queue(animation, 0f, queue, mode); }
-
-        public AnimationState CrossFadeQueued(string animation) { return Queue(animation, 0.3f, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-        public AnimationState CrossFadeQueued(string animation, float fadeLength) { return Queue(animation, fadeLength, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return Queue(animation, fadeLength, queue, PlayMode.StopSameLayer); }
-
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) { return Queue(animation, fadeLength, queue, mode); }
+        public AnimationState CrossFadeQueued(string animation, float fadeLength) { return Queue(animation, fadeLength); }
 
         public void Stop()
         {
@@ -141,8 +84,8 @@ namespace UnityEngine
             return state;
         }
 
-        // A queued clone of the state, started now (PlayNow) or once its layer has finished.
-        AnimationState Queue(string animation, float fadeLength, QueueMode queue, PlayMode mode)
+        // A queued clone of the state, started once the others in its layer have finished.
+        AnimationState Queue(string animation, float fadeLength)
         {
             _used = true;
             AnimationState source = Find(animation);
@@ -151,20 +94,18 @@ namespace UnityEngine
             clone._source = source.name;
             clone.layer = source.layer;
             clone.speed = source.speed;
-            clone.wrapMode = source.wrapMode;
-            clone.blendMode = source.blendMode;
+            clone._pending = true;
+            clone._pendingFade = fadeLength;
             _states.Add(clone);
-            if (queue == QueueMode.PlayNow) PlayState(clone, fadeLength, mode);
-            else { clone._pending = true; clone._pendingFade = fadeLength; }
             return clone;
         }
 
-        // Plays the state, fading it in over fadeLength; the others in its layer (or all) stop or fade out.
-        void PlayState(AnimationState state, float fadeLength, PlayMode mode)
+        // Plays the state, fading it in over fadeLength; the others in its layer stop or fade out.
+        void PlayState(AnimationState state, float fadeLength)
         {
             foreach (AnimationState s in _states.ToArray())
             {
-                if (s == state || (mode == PlayMode.StopSameLayer && s.layer != state.layer)) continue;
+                if (s == state || s.layer != state.layer) continue;
                 if (s._pending) Remove(s);
                 else if (s.enabled)
                 {
@@ -214,24 +155,16 @@ namespace UnityEngine
             _states.Remove(state);
         }
 
-        WrapMode WrapOf(AnimationState state)
-        {
-            WrapMode mode = state.wrapMode;
-            if (mode == WrapMode.Default && state.clip != null) mode = state.clip.wrapMode;
-            if (mode == WrapMode.Default) mode = wrapMode;
-            return mode == WrapMode.Default ? WrapMode.Once : mode;
-        }
-
         // One frame: the default clip plays on the first, queued clones start, clips advance and fire events.
         internal override void EngineUpdate()
         {
             if (!_used)
             {
                 _used = true;
-                if (playAutomatically && clip != null && this[clip.name] != null) Play(clip.name);
+                if (clip != null && this[clip.name] != null) Play(clip.name);
             }
             foreach (AnimationState s in _states.ToArray())
-                if (s._pending && !LayerBusy(s.layer)) PlayState(s, s._pendingFade, PlayMode.StopSameLayer);
+                if (s._pending && !LayerBusy(s.layer)) PlayState(s, s._pendingFade);
             float dt = Time.deltaTime;
             foreach (AnimationState s in _states.ToArray())
             {
@@ -261,8 +194,8 @@ namespace UnityEngine
             float from = state.time, length = state.length;
             bool fresh = state._fresh;
             state._fresh = false;
-            WrapMode mode = WrapOf(state);
-            if (mode == WrapMode.Loop || mode == WrapMode.PingPong)
+            WrapMode mode = state.clip != null ? state.clip.wrapMode : WrapMode.Once;
+            if (mode == WrapMode.Loop)
             {
                 state.time = from + delta;
                 if (length <= 0f) return;
@@ -290,29 +223,12 @@ namespace UnityEngine
             }
         }
 
-        // To every script on this object, with the parameter its method takes.
+        // To every script on this object (the events here carry no parameter).
         void Send(AnimationEvent e, AnimationState state)
         {
-            e.animationState = state;
             bool received = false;
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
-            {
-                MethodInfo m = Messages.Find(mb.GetType(), e.functionName, 1);
-                if (m == null) continue;
-                received = true;
-                object value = null;
-                ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 1)
-                {
-                    Type t = ps[0].ParameterType;
-                    if (t == typeof(float)) value = e.floatParameter;
-                    else if (t == typeof(int)) value = e.intParameter;
-                    else if (t == typeof(string)) value = e.stringParameter;
-                    else if (t == typeof(AnimationEvent)) value = e;
-                    else if (typeof(Object).IsAssignableFrom(t)) value = e.objectReferenceParameter;
-                }
-                Messages.InvokeMethod(mb, m, value);
-            }
+                if (Messages.Call(mb, e.functionName, null, false)) received = true;
             if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + state.name + "' has no receiver!");
         }
 

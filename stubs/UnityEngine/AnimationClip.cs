@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Once = 1, Loop = 2, ClampForever = 8 }
 
     public sealed class AnimationClip : Object
     {
@@ -11,13 +11,6 @@ namespace UnityEngine
 
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
-
-        // A copy, sorted by time, as Unity hands it out.
-        public AnimationEvent[] events
-        {
-            get { return _events.ToArray(); }
-            set { _events.Clear(); if (value != null) foreach (AnimationEvent e in value) AddEvent(e); }
-        }
 
         public void AddEvent(AnimationEvent evt)
         {

@@ -1,8 +1,6 @@
-// Stand-in for UnityEngine.AnimationState and AnimationBlendMode: one clip's play state in an Animation.
+// Stand-in for UnityEngine.AnimationState: one clip's play state in an Animation.
 namespace UnityEngine
 {
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-
     public sealed class AnimationState
     {
         internal AnimationClip _clip;
@@ -30,14 +28,6 @@ namespace UnityEngine
         public float weight { get; set; }
         public bool enabled { get; set; }
         public int layer { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
 
         internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 

@@ -4,9 +4,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Portuguese = 28, Russian = 30, Spanish = 34, Unknown = 42 }
+    public enum SystemLanguage { English = 10 }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
@@ -19,13 +19,13 @@ namespace UnityEngine
         public static string loadedLevelName { get { return _loadedLevelName; } }
 
         public static void LoadLevel(int index) { EngineHost.RequestLoad(index, index.ToString(), false); }
-        public static void LoadLevel(string name) { EngineHost.RequestLoad(EngineHost.SceneIndex(name), name, false); }
         public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.RequestLoad(EngineHost.SceneIndex(name), name, false); }
         public static void LoadLevelAdditive(string name) { EngineHost.RequestLoad(EngineHost.SceneIndex(name), name, true); }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
+        // the simulated device is on a local network
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static bool isPlaying { get { return true; } }
 
         public static string persistentDataPath

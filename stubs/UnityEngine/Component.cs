@@ -1,6 +1,4 @@
 // Stands in for UnityEngine.Component and Behaviour: the parts attached to a GameObject.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -10,7 +8,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         // a clone made by Instantiate starts fresh on its new GameObject
         internal virtual void ResetForClone() { _gameObject = null; }
@@ -18,21 +15,13 @@ namespace UnityEngine
         // called on a clone once its references point into the cloned hierarchy
         internal virtual void EngineCloned() { }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return _gameObject.GetComponentsInChildren<T>(); }
 
-        public Renderer renderer { get { return _gameObject.renderer; } }
         public Animation animation { get { return _gameObject.animation; } }
         public Collider collider { get { return _gameObject.collider; } }
         public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }
-
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component

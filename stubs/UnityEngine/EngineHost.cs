@@ -36,9 +36,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> _pendingAwake = new List<MonoBehaviour>();
         static int _defer;
 
-        /// <summary>What Application.internetReachability answers.</summary>
-        public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-
         /// <summary>True once the game called Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -50,15 +47,7 @@ namespace UnityEngine
             _scenes[index] = new KeyValuePair<string, Action>(name, build);
         }
 
-        /// <summary>Registers a prefab under its Resources path. It stays hidden and is never updated;
-        /// build it inactive (or use the Func overload) so its scripts do not wake.</summary>
-        public static void RegisterPrefab(string path, GameObject prefab)
-        {
-            MakeAsset(prefab);
-            _prefabs[path] = prefab;
-        }
-
-        /// <summary>Registers a prefab built on first use; its scripts never wake.</summary>
+        /// <summary>Registers a prefab under its Resources path, built on first use; it stays hidden, is never updated and its scripts never wake.</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build)
         {
             _prefabs.Remove(path);
@@ -373,16 +362,11 @@ namespace UnityEngine
         }
 
         /// <summary>For tests: destroys every object and clears time, input, loads and the loaded
-        /// resources; scene and prefab registrations stay unless clearRegistrations.</summary>
-        public static void Reset(bool clearRegistrations = false)
+        /// resources; scene and prefab registrations stay.</summary>
+        public static void Reset()
         {
             DestroyRoots(true);
             Resources.ClearCache();
-            if (clearRegistrations)
-            {
-                foreach (GameObject go in Objects.ToArray()) if (!go._destroyed && go.transform.parent == null) MarkDestroyed(go);
-                _scenes.Clear(); _prefabs.Clear(); _prefabBuilds.Clear();
-            }
             Objects.RemoveAll(go => go._destroyed);
             Coroutines.Clear(); Invokes.Clear(); _destroys.Clear(); _loads.Clear(); _pendingAwake.Clear();
             _defer = 0;
@@ -393,7 +377,6 @@ namespace UnityEngine
             Application._loadedLevel = -1;
             Application._loadedLevelName = "";
             QuitRequested = false;
-            Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }
 }

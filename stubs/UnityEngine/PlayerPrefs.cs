@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         const string FileName = "playerprefs.txt";
 
-        // key -> int, float or string; loaded from the file on first use and whenever the path changes.
+        // key -> int or string; loaded from the file on first use and whenever the path changes.
         static Dictionary<string, object> _values;
         static string _loadedPath;
 
@@ -38,43 +38,18 @@ namespace UnityEngine
             _loadedPath = null;
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
+        public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
+        public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
+        // the value kept under key if it is of that type, else the default
+        static T Get<T>(string key, T defaultValue)
         {
             object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+            return Values.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         // Unity writes on quit; a run here may end at any moment, so every change is written at once too.
         static void Set(string key, object value)
@@ -89,8 +64,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string text = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                string type = pair.Value is int ? "i" : "s";
+                string text = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(text)).Append('\n');
             }
             Directory.CreateDirectory(Path.GetDirectoryName(_loadedPath));
@@ -109,7 +84,6 @@ namespace UnityEngine
                 switch (parts[0])
                 {
                     case "i": values[key] = int.Parse(text, CultureInfo.InvariantCulture); break;
-                    case "f": values[key] = float.Parse(text, CultureInfo.InvariantCulture); break;
                     default: values[key] = text; break;
                 }
             }

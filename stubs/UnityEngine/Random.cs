@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Random: a seedable, deterministic random source (fixed seed at start).
-using System;
-
 namespace UnityEngine
 {
     public static class Random

@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         internal byte[] _bytes = new byte[0];
 
-        public byte[] bytes { get { return _bytes; } }
-
         public string text
         {
             get
@@ -26,14 +24,9 @@ namespace UnityEngine
     public sealed class Resources
     {
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        static readonly string[] _images = { ".png", ".jpg", ".jpeg", ".tga", ".psd" };
-        static readonly string[] _sounds = { ".wav", ".mp3", ".ogg" };
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path, Type type)
         {
-            Type type = systemTypeInstance ?? typeof(Object);
             GameObject prefab = EngineHost.FindPrefab(path);
             if (prefab != null)
             {
@@ -49,17 +42,12 @@ namespace UnityEngine
             return found;
         }
 
+        // The game's Resources folder holds text only: the art and sounds are blank placeholders.
         static Object Find(string path, Type type)
         {
             string name = Path.GetFileName(path);
             string file = FindFile(path);
-            if (file != null)
-            {
-                string ext = Path.GetExtension(file).ToLowerInvariant();
-                if (Array.IndexOf(_images, ext) >= 0) return Blank(type.IsAssignableFrom(typeof(Texture2D)) ? typeof(Texture2D) : type, name);
-                if (Array.IndexOf(_sounds, ext) >= 0) return Blank(type.IsAssignableFrom(typeof(AudioClip)) ? typeof(AudioClip) : type, name);
-                if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset { name = name, _bytes = File.ReadAllBytes(file) };
-            }
+            if (file != null && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset { name = name, _bytes = File.ReadAllBytes(file) };
             if (type == typeof(TextAsset)) return null;
             return Blank(type, name);
         }
@@ -71,8 +59,7 @@ namespace UnityEngine
             if (!Directory.Exists(dir)) return null;
             string name = Path.GetFileName(full);
             foreach (string f in Directory.GetFiles(dir))
-                if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)
-                    && !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) return f;
+                if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) return f;
             return null;
         }
 

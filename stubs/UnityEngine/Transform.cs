@@ -1,11 +1,9 @@
 // Stands in for UnityEngine.Transform: the hierarchy with local and world positions, rotations and scales.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 _localPosition = Vector3.zero;
         Quaternion _localRotation = Quaternion.identity;
@@ -79,8 +77,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
-
         // Local values --------------------------------------------------------------------------
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
@@ -102,7 +98,6 @@ namespace UnityEngine
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
