@@ -24,9 +24,9 @@ public static class Prefabs
         EngineHost.RegisterPrefab("Prefabs/Characters/Female_01", () => BuildCharacter("Female_01"));
 
         string[] hazards = { "JumpHazards/JumpHazard", "JumpSlideHazards/JumpSlideHazard", "NoJumpHazards/NoJumpHazard",
-            "SlideHazards/SlideHazard", "LaneHazards/LaneHazard", "Breakables/Breakable" };
+            "SlideHazards/SlideHazard", "LaneHazards/LaneHazard" };
         Hazard.HazardType[] types = { Hazard.HazardType.JUMP, Hazard.HazardType.JUMP_SLIDE, Hazard.HazardType.NO_JUMP,
-            Hazard.HazardType.SLIDE, Hazard.HazardType.LANE, Hazard.HazardType.JUMP_SLIDE };
+            Hazard.HazardType.SLIDE, Hazard.HazardType.LANE };
         for (int i = 0; i < hazards.Length; i++)
         {
             for (int variation = 1; variation <= (types[i] == Hazard.HazardType.LANE ? 2 : 3); variation++)
@@ -35,6 +35,11 @@ public static class Prefabs
                 Hazard.HazardType type = types[i];
                 EngineHost.RegisterPrefab(LevelObjects + path, () => BuildHazard(path.Substring(path.IndexOf('/') + 1), type));
             }
+        }
+        for (int variation = 1; variation <= 3; variation++)
+        {
+            string name = "Breakable_0" + variation;
+            EngineHost.RegisterPrefab(LevelObjects + "Breakables/" + name, () => BuildBreakable(name));
         }
         foreach (string id in new[] { "Spark_Bronze", "Spark_Silver", "Spark_Gold", "Material_Bread", "Material_Wood", "Material_Metal",
             "Material_Net", "Material_Solenoid", "Material_Coal", "Material_Primrose", "Material_Rue", "Material_Katniss" })
@@ -196,6 +201,13 @@ public static class Prefabs
         Hazard hazard = go.AddComponent<Hazard>();
         hazard.type = type;
         hazard.meshRenderer = new MeshRenderer[] { Scenes.Child(go, "Mesh").AddComponent<MeshRenderer>() };
+        return go;
+    }
+
+    static GameObject BuildBreakable(string name)
+    {
+        GameObject go = Trigger(name, 11, new Vector3(0, 1.5f, 0), new Vector3(2, 3, 0.5f));
+        go.AddComponent<Breakable>();
         return go;
     }
 

@@ -79,6 +79,11 @@ public class RunJobsTests : GameFixture
         Assert.True(shown > 0 && shown <= ScoreManager.Score, "shown " + shown);
     }
 
+    static int Materials()
+    {
+        return Enum.GetValues(typeof(Craft.MaterialType)).Cast<Craft.MaterialType>().Sum(m => GameManager.SaveData.GetMaterialCount(m));
+    }
+
     [Fact]
     public void MovesAgainstEachHazardKind()
     {
@@ -94,6 +99,15 @@ public class RunJobsTests : GameFixture
         Assert.Equal(new[] { PlayerPhysics.ActionType.JUMP_OVER, PlayerPhysics.ActionType.SLIDE_UNDER,
             PlayerPhysics.ActionType.SLIDE_UNDER, PlayerPhysics.ActionType.NO_JUMP }, actions);
         Assert.Equal(ScoreManager.GetActionValue(PlayerPhysics.ActionType.JUMP_OVER) + 2 * ScoreManager.GetActionValue(PlayerPhysics.ActionType.SLIDE_UNDER), ScoreManager.ActionScore);
+
+        // a breakable met sliding is smashed for a material; met running, the runner stumbles and is chased
+        int stock = Materials();
+        Meet(SpawnAhead(ObjectManager.ObstacleType.BREAKABLE_1), Down);
+        Assert.Equal(PlayerPhysics.ActionType.SLIDE_BREAK, actions.Last());
+        Assert.Equal(stock + 1, Materials());
+        Meet(SpawnAhead(ObjectManager.ObstacleType.BREAKABLE_1), None);
+        Assert.True(Player.IsPhysicsStateFlagSet(PlayerPhysics.PhysicsStateFlags.Chased));
+        Assert.False(Player.isInBail);
 
         // a gap is cleared in the air
         float z = Player.position.z + 20f;
@@ -163,8 +177,7 @@ public class RunJobsTests : GameFixture
         // sparks in the next lane: the magnet pulls them in, the multiplier doubles them, and every
         // 20th pickup ObjectManager spawns is a crafting material, which goes to the save
         int sparks = ScoreManager.SparkCount, sparkScore = ScoreManager.SparkScore;
-        Func<int> materials = () => Enum.GetValues(typeof(Craft.MaterialType)).Cast<Craft.MaterialType>().Sum(m => GameManager.SaveData.GetMaterialCount(m));
-        int stock = materials();
+        int stock = Materials();
         z = Player.position.z + 15f;
         for (int i = 0; i < LiveTuning.LT_SPAWN_MATERIAL; i++)
             Assert.NotNull(ObjectManager.Instance.SpawnCollectible(new Vector3(Player.position.x + 2.5f, 1f, z + 2f * i)));
@@ -172,7 +185,7 @@ public class RunJobsTests : GameFixture
         Wait(0.5f);
         Assert.Equal(sparks + LiveTuning.LT_SPAWN_MATERIAL - 1, ScoreManager.SparkCount);
         Assert.Equal(sparkScore + (LiveTuning.LT_SPAWN_MATERIAL - 1) * LiveTuning.LT_SCORE_SPARK_BRONZE * 2, ScoreManager.SparkScore);
-        Assert.Equal(stock + 1, materials());
+        Assert.Equal(stock + 1, Materials());
 
         // each bonus ends one second after its time is up (a new player's bonus skills are at level 0)
         Wait(12f);
