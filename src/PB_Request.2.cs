@@ -861,10 +861,10 @@ public partial class PB_Request
 										// zero or one user are dropped.
 										if(tempSession != null && tempSession.user_1 != null && tempSession.user_2 != null)
 										{
-											// tempKeyProfile is created only by another section.
-											// If active_sessions arrives before attribs, scores,
-											// wallet, picture_url or login_status, this line
-											// dereferences null.
+											// The profile is created here too, as by the other
+											// sections, so active_sessions may come first.
+											if(tempKeyProfile == null)
+												tempKeyProfile = new PB_Profile();
 											if(tempKeyProfile.active_sessions == null)
 												tempKeyProfile.active_sessions = new System.Collections.Generic.List<PB_Session>();
 											tempKeyProfile.active_sessions.Add(tempSession);	
@@ -1394,8 +1394,6 @@ public partial class PB_Request
 																							else if(key=="from" && r8.Token.ToString()=="ObjectStart")
 																							{
 																								// from is created only when a from object arrives.
-																								// The mode check further down dereferences it
-																								// without a null test.
 																								if(challenge.from == null)
 																									challenge.from = new PB_User();
 																								while(r8.Read() && r8.Token.ToString() != "ObjectEnd")
@@ -1568,7 +1566,7 @@ public partial class PB_Request
 																				// substring. For example, "FB_Login" becomes "fb"
 																				// and copies the id into fbId, and "Guest" becomes
 																				// "guest" and copies it into deviceId.
-																				if(challenge.from.mode != null && challenge.from.userId != null)
+																				if(challenge.from != null && challenge.from.mode != null && challenge.from.userId != null)
 																				{
 																					string checkMode = challenge.from.mode.ToLower();
 																					if(checkMode.Contains("fb"))
@@ -2976,9 +2974,8 @@ public partial class PB_Request
 				LitJson.JsonReader r11 = new LitJson.JsonReader(jsonString);
 				bool bFoundError11 = false;
 
-				// The challenge is created lazily by whichever top-level key arrives first, in any
-				// order.
-				PB_NewChallenge newChallReply = null;
+				// The challenge is created up front, so its keys can come in any order.
+				PB_NewChallenge newChallReply = new PB_NewChallenge();
 				
 				while(!bFoundError11 && r11.Read())
 				{
@@ -3184,9 +3181,6 @@ public partial class PB_Request
 										r11.Read();
 										if(r11.Value != null)
 										{
-											// The wallet and bet branches do not create the
-											// challenge. They write to the object made by an
-											// earlier key.
 											newChallReply.currency = System.Convert.ToSingle(r11.Value.ToString());
 										}
 									}
@@ -4950,21 +4944,23 @@ public partial class PB_Request
 					{						
 						if(r26.Value.ToString() == "status")
 						{
-							// A null result means no error. The ok table from getRequestResponseOk
-							// then receives the wallet currency.
-							resp_ht_26 = getStatusErrorResponse(r26);
-							if(resp_ht_26!=null)
+							// A null result means no error. The ok table from getRequestResponseOk,
+							// made here or by a wallet key that came first, receives the currency.
+							Hashtable ht = getStatusErrorResponse(r26);
+							if(ht!=null)
 							{
 								bFoundError26 = true;
-								data = resp_ht_26;
+								data = ht;
 							}
-							else
+							else if(resp_ht_26 == null)
 							{
 								resp_ht_26 = getRequestResponseOk(request,extraInfo);
 							}
 						}
 						else if(r26.Value.ToString() == "wallet" )
 						{
+							if(resp_ht_26 == null)
+								resp_ht_26 = getRequestResponseOk(request,extraInfo);
 							r26.Read();
 							if(r26.Token.ToString()=="ObjectStart")
 							{
@@ -5005,13 +5001,13 @@ public partial class PB_Request
 					{						
 						if(r27.Value.ToString() == "status")
 						{
-							resp_ht_27 = getStatusErrorResponse(r27);
-							if(resp_ht_27!=null)
+							Hashtable ht = getStatusErrorResponse(r27);
+							if(ht!=null)
 							{
 								bFoundError27 = true;
-								data = resp_ht_27;
+								data = ht;
 							}
-							else
+							else if(resp_ht_27 == null)
 							{
 								// Credit and debit read "updated_wallet", whereas the balance
 								// request reads "wallet".
@@ -5020,6 +5016,8 @@ public partial class PB_Request
 						}
 						else if(r27.Value.ToString() == "updated_wallet" )
 						{
+							if(resp_ht_27 == null)
+								resp_ht_27 = getRequestResponseOk(request,extraInfo);
 							r27.Read();
 							if(r27.Token.ToString()=="ObjectStart")
 							{
@@ -5134,7 +5132,6 @@ public partial class PB_Request
 															}
 															else if(r28.Value.ToString()=="error")
 															{
-																r28.Read();
 																if(r28.Token.ToString()=="PropertyName" && r28.Value.ToString()=="error")
 																{
 																	r28.Read();

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Xunit;
 
 // How PB_Request.ParseRequestResponse turns a server reply into what PlayblazerManager hands on:
@@ -11,10 +12,11 @@ public class PB_RequestTests
         RulesGame.NewDataPath();
     }
 
-    static object Parse(PlayblazerRequest request, string reply)
+    static object Parse(PlayblazerRequest request, string reply, string extraInfo = null)
     {
         PB_Request req = new PB_Request();
         req.request = request;
+        req.extraInfo = extraInfo;
         object data = req.ParseRequestResponse(reply);
         Assert.Equal(PB_requestState.DONE, req.status);
         return data;
@@ -37,6 +39,48 @@ public class PB_RequestTests
 
         Hashtable ok = (Hashtable)Parse(PlayblazerRequest.PB_CREATE_PROFILE, "{\"status\":\"ok\"}");
         Assert.Equal(PlayblazerRequestError.PB_NO_ERROR, ok["type"]);
+    }
+
+    // keys in another order than the server's: the sessions before the profile's sections, the
+    // wallet and bet before the challenge's session id, the wallet before the status
+    [Fact]
+    public void KeysInAnotherOrderParse()
+    {
+        PB_Profile profile = (PB_Profile)Parse(PlayblazerRequest.PB_GET_PROFILE,
+            "{\"status\":\"ok\",\"active_sessions\":[{\"sess_id\":\"s1\",\"users\":[{},{}]}],\"attribs\":{\"first_name\":\"Ann\"}}");
+        Assert.Equal("s1", profile.active_sessions[0].sess_id);
+        Assert.Equal("Ann", profile.first_name);
+
+        PB_NewChallenge challenge = (PB_NewChallenge)Parse(PlayblazerRequest.PB_SEND_NEW_CHALLENGE,
+            "{\"status\":\"ok\",\"wallet\":{\"currency\":40},\"bet\":{\"amount\":5},\"sess_id\":\"s2\"}");
+        Assert.Equal(40f, challenge.currency);
+        Assert.Equal(5, challenge.bet_amount);
+
+        Hashtable wallet = (Hashtable)Parse(PlayblazerRequest.PB_GET_WALLET_CURRENCY, "{\"wallet\":{\"currency\":40},\"status\":\"ok\"}");
+        Assert.Equal(PlayblazerRequestError.PB_NO_ERROR, wallet["type"]);
+        Assert.Equal("40", wallet["currency"]);
+        wallet = (Hashtable)Parse(PlayblazerRequest.PB_DEBIT_WALLET_CURRENCY, "{\"updated_wallet\":{\"currency\":35},\"status\":\"ok\"}");
+        Assert.Equal("35", wallet["currency"]);
+    }
+
+    // a challenge notification without its sender is still handed on
+    [Fact]
+    public void ChallengeNotificationWithoutSenderKept()
+    {
+        PB_Notifications notifs = (PB_Notifications)Parse(PlayblazerRequest.PB_GET_NOTIFICATIONS,
+            "{\"status\":\"ok\",\"notifications\":{\"count\":1,\"msgs\":[{\"msg\":\"new_challenge\",\"custom\":{\"sessid\":\"s3\",\"score\":120}}]}}");
+        Assert.Equal("s3", notifs.getNewChallengeData()[0].sessId);
+    }
+
+    // a session the server failed to delete is left out of the deleted ones, whatever the order of
+    // its failure entry's keys
+    [Fact]
+    public void BulkDeleteLeavesOutTheFailedSession()
+    {
+        List<string> deleted = (List<string>)Parse(PlayblazerRequest.PB_BULK_DELETE_SESSIONS,
+            "{\"status\":\"ok\",\"failed_count\":1,\"failed_requests\":[{\"error\":{\"message\":\"No such session\",\"code\":-40001,\"code_str\":\"SESSION_NOT_FOUND\"},\"sess_id\":\"b\"}]}",
+            "[\"a\",\"b\"]");
+        Assert.Equal(new[] { "a" }, deleted);
     }
 
     // the status is read by the shared reader both where the reply carries only its status and
