@@ -234,8 +234,10 @@ namespace Helpers {
 			foreach(var prop in props)
 			{
 				var val	= prop.GetValue(obj, null);
-				// Only value types, strings and arrays are stored. Other types are logged and
-				// skipped.
+				// Only value types, strings and arrays are stored. Unset (null) properties are
+				// skipped, other types are logged and skipped.
+				if(val == null)
+					continue;
 				if(val.GetType().IsValueType || val.GetType() == typeof(string) || val.GetType().IsArray)
 				{
 					retDict.Add(prop.Name, val);

@@ -51,6 +51,15 @@ public class SaveDataTests
         Assert.Equal(Packed(save), Packed(fromCloud));
     }
 
+    class Named { public string Name { get; set; } public int Level { get; set; } }
+
+    // Helpers.Serializable stores what it can of an object: an unset (null) property is left out
+    [Fact]
+    public void SerializableLeavesOutAnUnsetProperty()
+    {
+        Assert.Equal(new Dictionary<string, object> { { "Level", 3 } }, Helpers.Serializable.Serialize(new Named { Level = 3 }));
+    }
+
     // Compare < 0 makes GameManager take the cloud copy
     [Theory]
     [InlineData("fb1", 300, "fb1", 300, 1)]     // same owner, as far: keep local
