@@ -1245,9 +1245,9 @@ public class GameManager : MonoBehaviour {
         DateTime utc = DateTime.Parse(timeStr);
         if (_bShowLogs) { Debug.Log("parsed times: " + utc.ToString()); }
 
-        // The offset is local minus server. For example, if the device reads 12:00:10 and the
-        // server 12:00:00, the offset is +10 s.
-        _timeOffset = DateTime.UtcNow.Subtract(utc);
+        // The offset is server minus local. For example, if the device reads 12:00:10 and the
+        // server 12:00:00, the offset is -10 s, so GameDateTime reads the server's time.
+        _timeOffset = utc.Subtract(DateTime.UtcNow);
 
         bool bSaveRequired = false;
         // Drains every queued craft request now that the server clock offset is known, so craft
@@ -1636,7 +1636,7 @@ public class GameManager : MonoBehaviour {
         if (LoginStatus == UserLoginStatus.OFFLINE) {
             // When offline, the device's own UTC clock stands in for server time. The queue is
             // then processed at once with an offset of about zero.
-            OnSuccess_GetCurrentTime(0, DateTime.UtcNow.ToString());
+            OnSuccess_GetCurrentTime(0, DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"));
             return;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -64,5 +65,10 @@ public class CraftTests : IDisposable
         EngineHost.Run(LiveTuning.LT_CRAFT_UPDATE_DELAY + 0.5f);
         Assert.Equal(new[] { TargetManager.ArrowType.Rue }, save.ArrowReady);
         Assert.Equal(new[] { TargetManager.ArrowType.Primrose }, save.ArrowCrafting.Keys);
+
+        // the server's clock a minute ahead of the device's: crafts are timed on the server's clock
+        typeof(GameManager).GetMethod("OnSuccess_GetCurrentTime", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(GameManager.Instance, new object[] { 0L, DateTime.UtcNow.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss") });
+        Assert.InRange((GameManager.GameDateTime - DateTime.UtcNow).TotalSeconds, 58, 61);
     }
 }
