@@ -690,6 +690,10 @@ public class GameManager : MonoBehaviour {
         PlayblazerManager.OnMigrateProfileFailure       -= OnFailure_MigrateProfile;
         PlayblazerManager.OnFriendListUpdate            -= OnSuccess_GetFriendList;
         PlayblazerManager.OnFriendListFailure           -= OnFailure_GetFriendList;
+        PlayblazerManager.OnCurrentTimeSuccess          -= OnSuccess_GetCurrentTime;
+        PlayblazerManager.OnCurrentTimeFailure          -= OnFailure_GetCurrentTime;
+        PlayblazerManager.OnUpdateProfileSuccess        -= OnSuccess_UpdateProfile;
+        PlayblazerManager.OnUpdateProfileFailure        -= OnFailure_UpdateProfile;
         PlayblazerManager.OnGetGlobalLeaderboardSuccess -= OnGetDistrictLeaderboardSuccess;
         PlayblazerManager.OnGetGlobalLeaderboardFailure -= OnGetDistrictLeaderboardFailure;
         PlayblazerManager.OnGetUserLeaderboardSuccess   -= OnGetUserLeaderboardSuccess;
@@ -700,6 +704,8 @@ public class GameManager : MonoBehaviour {
         PlayblazerManager.OnSendGiftRequestFailure      -= OnFailure_SendGiftRequest;
         PlayblazerManager.OnReplyGiftRequestSuccess     -= OnSuccess_ReplyGiftRequest;
         PlayblazerManager.OnReplyGiftRequestFailure     -= OnFailure_ReplyGiftRequest;
+        PlayblazerManager.OnRegisterTokenFailure        -= OnFailure_RegisterDeviceToken;
+        PlayblazerManager.OnRegisterTokenSuccess        -= OnSuccess_RegisterDeviceToken;
 
         FacebookLogin.fbNetworkError            -= fbNetworkError;
         FacebookLogin.fbUserLoginFailed         -= fbUserLoginFailed;
@@ -1037,12 +1043,11 @@ public class GameManager : MonoBehaviour {
         if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT) ||
             notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT_REQUEST)) {
             
-            // If a response carries both GIFT and GIFT_REQUEST, only the gift responses are
-            // stored.
+            // A response may carry both GIFT and GIFT_REQUEST; each kind present is stored.
             if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT)) {
                 CurrentGiftResponses = notifs.gift_updates;
             }
-            else {
+            if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT_REQUEST)) {
                 CurrentGiftRequests = notifs.gift_request_updates;
             }
             

@@ -986,8 +986,9 @@ public class PlayerSaveData {
 	/// it threw.
 	/// </summary>
 	private void LoadFromLocalBinary() {
+		Stream stream = null;
 		try {  
-			Stream stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FOLDER_NAME), FileMode.Open);
+			stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FOLDER_NAME), FileMode.Open);
 			Welderix.Util.GameFormatter formatter = new Welderix.Util.GameFormatter();
 			
 			string packedJSON = (string)formatter.Deserialize(stream);
@@ -996,6 +997,7 @@ public class PlayerSaveData {
 			UnpackObject(data);
 			Debug.Log ("SaveData Load Success");
 		} catch (Exception e) {
+			if(stream != null) stream.Close();
 			Debug.Log (e.ToString());
 		}
 	}
