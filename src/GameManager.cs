@@ -690,6 +690,10 @@ public class GameManager : MonoBehaviour {
         PlayblazerManager.OnMigrateProfileFailure       -= OnFailure_MigrateProfile;
         PlayblazerManager.OnFriendListUpdate            -= OnSuccess_GetFriendList;
         PlayblazerManager.OnFriendListFailure           -= OnFailure_GetFriendList;
+        PlayblazerManager.OnCurrentTimeSuccess          -= OnSuccess_GetCurrentTime;
+        PlayblazerManager.OnCurrentTimeFailure          -= OnFailure_GetCurrentTime;
+        PlayblazerManager.OnUpdateProfileSuccess        -= OnSuccess_UpdateProfile;
+        PlayblazerManager.OnUpdateProfileFailure        -= OnFailure_UpdateProfile;
         PlayblazerManager.OnGetGlobalLeaderboardSuccess -= OnGetDistrictLeaderboardSuccess;
         PlayblazerManager.OnGetGlobalLeaderboardFailure -= OnGetDistrictLeaderboardFailure;
         PlayblazerManager.OnGetUserLeaderboardSuccess   -= OnGetUserLeaderboardSuccess;
@@ -700,6 +704,8 @@ public class GameManager : MonoBehaviour {
         PlayblazerManager.OnSendGiftRequestFailure      -= OnFailure_SendGiftRequest;
         PlayblazerManager.OnReplyGiftRequestSuccess     -= OnSuccess_ReplyGiftRequest;
         PlayblazerManager.OnReplyGiftRequestFailure     -= OnFailure_ReplyGiftRequest;
+        PlayblazerManager.OnRegisterTokenFailure        -= OnFailure_RegisterDeviceToken;
+        PlayblazerManager.OnRegisterTokenSuccess        -= OnSuccess_RegisterDeviceToken;
 
         FacebookLogin.fbNetworkError            -= fbNetworkError;
         FacebookLogin.fbUserLoginFailed         -= fbUserLoginFailed;
@@ -1037,12 +1043,11 @@ public class GameManager : MonoBehaviour {
         if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT) ||
             notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT_REQUEST)) {
             
-            // If a response carries both GIFT and GIFT_REQUEST, only the gift responses are
-            // stored.
+            // A response may carry both GIFT and GIFT_REQUEST; each kind present is stored.
             if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT)) {
                 CurrentGiftResponses = notifs.gift_updates;
             }
-            else {
+            if (notifs.isDataPresent(PB_Notifications.PB_NotificationsType.GIFT_REQUEST)) {
                 CurrentGiftRequests = notifs.gift_request_updates;
             }
             
@@ -1245,9 +1250,9 @@ public class GameManager : MonoBehaviour {
         DateTime utc = DateTime.Parse(timeStr);
         if (_bShowLogs) { Debug.Log("parsed times: " + utc.ToString()); }
 
-        // The offset is local minus server. For example, if the device reads 12:00:10 and the
-        // server 12:00:00, the offset is +10 s.
-        _timeOffset = DateTime.UtcNow.Subtract(utc);
+        // The offset is server minus local. For example, if the device reads 12:00:10 and the
+        // server 12:00:00, the offset is -10 s, so GameDateTime reads the server's time.
+        _timeOffset = utc.Subtract(DateTime.UtcNow);
 
         bool bSaveRequired = false;
         // Drains every queued craft request now that the server clock offset is known, so craft
@@ -1636,7 +1641,7 @@ public class GameManager : MonoBehaviour {
         if (LoginStatus == UserLoginStatus.OFFLINE) {
             // When offline, the device's own UTC clock stands in for server time. The queue is
             // then processed at once with an offset of about zero.
-            OnSuccess_GetCurrentTime(0, DateTime.UtcNow.ToString());
+            OnSuccess_GetCurrentTime(0, DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"));
             return;
         }
 
