@@ -177,12 +177,12 @@ public class PanelPopup : RGUIPanel
             Action3.top = Action2.bottom - MARGIN;
         }
         
-		// With three buttons the third goes on top and the first two sit below it, which overrides
-		// the positions set just above and ignores the input box.
-		if(_data.buttons.Length > 2)
+		// With three buttons the third goes on top and the first two sit below it, under the input
+		// box when there is one.
+		if(_data.buttons != null && _data.buttons.Length > 2)
 		{
-			// Start relative to content
-			Action3.top = Content.top - PADDING - height - PADDING2;
+			// Start relative to content, or to the input box
+			Action3.top = _data.inputText ? InputText.bottom - PADDING : Content.top - PADDING - height - PADDING2;
 			Action1.top = Action3.bottom - MARGIN;
 			Action2.top = Action1.bottom - MARGIN;
 		}
@@ -308,11 +308,12 @@ public class PanelPopup : RGUIPanel
 		
 		Heading.width = _outer - PADDING2;
 		Action1.width = _inner;
+		Action2.width = _inner;
 		Action3.width = _inner;
 		
 		// Backdrops are 4 units bigger than the screen so no edge shows through.
-		Underlay.transform.localScale = _screen + new Vector2(4.0f, 4.0f);
-		Overlay.transform.localScale = _screen + new Vector2(4.0f, 4.0f);
+		Underlay.transform.localScale = new Vector3(_screen.x + 4.0f, _screen.y + 4.0f, 1.0f);
+		Overlay.transform.localScale = new Vector3(_screen.x + 4.0f, _screen.y + 4.0f, 1.0f);
 		
 		Vector3 imageFramePos = ImageFrame.transform.localPosition;
 		imageFramePos.x = ImageFrame.transform.localScale.x / 2 - Heading.width / 2;
@@ -359,8 +360,7 @@ public class PanelPopup : RGUIPanel
 	public void triggerAndroidBackButton()
     {
         // The back button counts as the second action when there is one, otherwise the first.
-        // Throws if buttons is null.
-        if (_data.buttons.Length > 1)
+        if (_data.buttons != null && _data.buttons.Length > 1)
         {
             OnClickAction(_action2);
 			_action2 = null;

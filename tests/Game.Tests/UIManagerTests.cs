@@ -92,6 +92,15 @@ public class UIManagerTests : IDisposable
         UICamera.Click(panel.Action1.gameObject);
         EngineHost.Step();
         Assert.False(PanelPopup.active);
+
+        // a popup with no buttons is laid out, shown, and closed by the back key
+        PopupData bare = new PopupData("bare", "bare", false, null, null, PopupData.Priority.UI);
+        UIManager.Instance.RequestPopup(bare);
+        Assert.Same(bare, panel.data);
+        Assert.True(PanelPopup.active);
+        EngineHost.KeyDown(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.False(PanelPopup.active);
     }
 
     [Fact]
