@@ -21,8 +21,8 @@ public class PanelBackground : RGUIPanel
     {
         // 4 is added to each side of the size so scaled edges leave no gap at the screen border.
         _screen = UIManager.RelativeSize + new Vector2(4.0f, 4.0f);
-        Fill.transform.localScale      = _screen;
-        Overlay.transform.localScale   = _screen;
+        Fill.transform.localScale      = new Vector3(_screen.x, _screen.y, 1.0f);
+        Overlay.transform.localScale   = new Vector3(_screen.x, _screen.y, 1.0f);
         // The gel keeps a fixed height of 724 and only follows the width.
         Gel.transform.localScale       = new Vector3(_screen.x, 724.0f, 1.0f);
     }
