@@ -40,9 +40,11 @@ public class PopupList : MonoBehaviour
 				CREATE_MATCH,
 				FREE_RUN,
 				COIN_STORE,
+				ARROW_CRAFT,
 				ATTRB_CRAFT,
 				LEADERBOARD,
-				SETTINGS
+				SETTINGS,
+				REDEEM_CODE
 			};
 			
 
@@ -154,7 +156,7 @@ public class PopupList : MonoBehaviour
 				
 				// Add a nav callback:
 				UIEventListener l = UIEventListener.Get(option.gameObject);
-				// Fires on both press and release, since isPressed is not checked in navRequest.
+				// Fires on both press and release; navRequest acts on the press only.
 				l.onPress = this.navRequest;
 				
 				// Insert into the lookup:
@@ -174,6 +176,8 @@ public class PopupList : MonoBehaviour
 	}
 	private void navRequest(GameObject go, bool isPressed)
 	{			
+		if(!isPressed) return;
+		
 		// Throws if the pressed object is not one of the option buttons added to the lookup in
 		// OnClick.
 		UIManager.PanelState state = _lookup[go.GetComponent<RGUIButton>()].State;

@@ -149,6 +149,24 @@ public class MenuJobsTests : GameFixture
     }
 
     [Fact]
+    public void NavMenuListsSettingsAndRedeemCodeAndOpensTheCodePopupOnce()
+    {
+        Click(Find<PanelPopup>().Action2.gameObject);   // the menu's out-of-arrows popup skipped
+        Wait(0.5f);
+        Assert.False(PanelPopup.active);
+        PopupList menu = Find<PanelNavbar>().NavMenu;
+        Click(menu.gameObject);
+        RGUIButton[] options = menu.GetComponentsInChildren<RGUIButton>().Where(b => b != menu.Button && b != menu.OptionPrefab).ToArray();
+        Assert.Equal(new[] { UILoc.Localize("Settings"), UILoc.Localize("RedeemCodeoffer") }, options.Select(o => o.text));
+
+        Click(options[1].gameObject);
+        Assert.Same(PopupData.REDEEM_CODE, Find<PanelPopup>().data);
+        Click(Find<PanelPopup>().Action2.gameObject);
+        Wait(0.5f);
+        Assert.False(PanelPopup.active);
+    }
+
+    [Fact]
     public void FacebookLoginAndTheFriendsList()
     {
         string friend = "fb-" + Guid.NewGuid().ToString("N").Substring(0, 8);
