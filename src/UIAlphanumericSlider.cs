@@ -35,10 +35,9 @@ public class UIAlphanumericSlider : MonoBehaviour
     {
         get
         {
-            // Scales by Count while the setter divides by Count-1, so the two do not round-trip
-            // exactly: with 27 sections, setting 13 gives 0.5, which reads back as round(13.5) =
-            // 14.
-            return Mathf.RoundToInt(Slider.sliderValue * _sections.Count);
+            // Scales by Count-1 as the setter divides by it, so a section reads back as set: with 27
+            // sections, 0 to 1 gives 0 to 26.
+            return Mathf.RoundToInt(Slider.sliderValue * (_sections.Count - 1));
         }
         set
         {
