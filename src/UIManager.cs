@@ -206,6 +206,7 @@ public class UIManager : MonoBehaviour
 
     private static Dictionary<string, Texture2D> _imageCache;
     private static Dictionary<string, int> _imageQueue;
+    private static List<string> _imageLoading;
 
     private bool _firstStartFlag  = false;
 	private bool _craftReadyPopup = false;
@@ -244,6 +245,7 @@ public class UIManager : MonoBehaviour
 
         _imageCache = new Dictionary<string, Texture2D>();
         _imageQueue = new Dictionary<string, int>();
+        _imageLoading = new List<string>();
 
         GameManager.OnGiftRequestsInitialized += OnGiftRequestsInitialized;
         GameManager.OnNotificationsUpdated += OnNotificationsUpdated;
@@ -268,12 +270,13 @@ public class UIManager : MonoBehaviour
 
     /// <summary>
     /// Stops this manager's pending coroutines from the previous scene before the new scene's
-    /// panels are loaded.
+    /// panels are loaded; image downloads still under way are started again.
     /// </summary>
     void OnLevelWasLoaded(int level)
     {
         if (_instance != this) return;
         StopAllCoroutines();
+        foreach (string url in _imageLoading.ToArray()) StartCoroutine(loadImage(url, _imageCache[url]));
         
         LoadLevelSpecificUI();
     }
@@ -538,7 +541,7 @@ public class UIManager : MonoBehaviour
         if (_pnlLoading != null)
         {
             _pnlLoading.Outro(true);
-            Destroy(_pnlLoading);
+            Destroy(_pnlLoading.gameObject);
         }
         if (OnLoading != null) OnLoading(false);
 
@@ -1085,6 +1088,8 @@ public class UIManager : MonoBehaviour
             warn("[LoadImageFromURL] Null Request"); return null;
         }
 
+        if (_imageCache.ContainsKey(url)) return _imageCache[url];
+
         Texture2D tex;
 
         if (url.EndsWith(".jpg"))
@@ -1104,6 +1109,7 @@ public class UIManager : MonoBehaviour
         if (!_imageCache.ContainsKey(url))
         {
             _imageCache.Add(url, tex);
+            _imageLoading.Add(url);
             StartCoroutine(loadImage(url, tex));
         }
 
@@ -1128,6 +1134,7 @@ public class UIManager : MonoBehaviour
 
         if (loader.isDone)
         {
+            _imageLoading.Remove(url);
             if (!string.IsNullOrEmpty(loader.error))
             {
                 warn("[LoadImageFromURL] " + loader.error + "\n" + url);
@@ -1160,6 +1167,7 @@ public class UIManager : MonoBehaviour
                 {
                     warn("[LoadImageFromURL] Request failed after " + UIManager.LOAD_IMAGE_RETRIES + " attempts\n" + url);
                     _imageQueue.Remove(url);
+                    _imageLoading.Remove(url);
                     yield break;
                 }
             }
