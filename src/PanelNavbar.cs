@@ -102,7 +102,7 @@ public class PanelNavbar : RGUIPanel
 		UIEventListener.Get(ViewAchievements.gameObject).onClick = OnViewAchievements;
 		if(!AchievementManager.IsUserAuthenticated())
         {
-            ViewAchievements.iconName = "icon_M_playgames";
+            ViewAchievements.iconName = "icon_GooglePlusIcon";
         }
         else
         {

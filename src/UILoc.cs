@@ -102,6 +102,6 @@ public static class UILoc
 	#region debug
     private static void log( string info ){ }
     private static void warn( string info ){ }
-    private static void error( string info ){ }
+    private static void error( string info ){ Debug.LogError( info ); }
 	#endregion
 }
