@@ -82,8 +82,8 @@ public class AdManager : MonoBehaviour {
 	void OnAdComplete_AdColonyVideo() {
 		Debug.Log("OnAdComplete - AdColonyVideo");
 		
-		// --- only un-mute if mute is set via options menu...
-		if (PlayerPrefs.GetInt("musicMuted", 1) == 1) {
+		// --- only un-mute if mute is not set via options menu...
+		if (PlayerPrefs.GetInt("musicMuted", 0) == 0) {
 			AudioManager.Instance.VolumeMusic = 0.5f;
 		}
 	}
@@ -91,8 +91,8 @@ public class AdManager : MonoBehaviour {
 	void OnAdComplete_AdColonyVideoOffer(bool success, string name, int amount) {
 		Debug.Log("OnAdComplete - Ad Colony Video Offer");
 		
-		// --- only un-mute if mute is set via options menu...
-		if (PlayerPrefs.GetInt("musicMuted", 1) == 1) {
+		// --- only un-mute if mute is not set via options menu...
+		if (PlayerPrefs.GetInt("musicMuted", 0) == 0) {
 			AudioManager.Instance.VolumeMusic = 0.5f;
 		}
 

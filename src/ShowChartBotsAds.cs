@@ -132,9 +132,8 @@ public class ShowChartBotsAds : MonoBehaviour
     void didDismissInterstitial(ChartboostSDK.CBLocation location)
     {
         Debug.Log("ShowChartBotsAds CBPlugin didDismissInterstitial: " + location);
-        // A missing musicMuted key reads as 1, so the music comes back at 0.5 unless the key holds
-        // another value.
-        if (PlayerPrefs.GetInt("musicMuted", 1) == 1)
+        // The music comes back at 0.5 unless the player muted it in the options menu.
+        if (PlayerPrefs.GetInt("musicMuted", 0) == 0)
             AudioManager.Instance.VolumeMusic = 0.5f;
     }
 
@@ -145,7 +144,7 @@ public class ShowChartBotsAds : MonoBehaviour
         chartBoostPause = true;
         // Close and dismiss restore the same volume, so the music ends at the same level whichever
         // of them runs.
-        if (PlayerPrefs.GetInt("musicMuted", 1) == 1)
+        if (PlayerPrefs.GetInt("musicMuted", 0) == 0)
             AudioManager.Instance.VolumeMusic = 0.5f;
 
     }
@@ -178,7 +177,7 @@ public class ShowChartBotsAds : MonoBehaviour
         // From here on, ShowAd in any instance does nothing for the rest of the run.
         shownAdd = true;
         Debug.Log("ShowChartBotsAds CBPlugin  didDisplayInterstitial: " + location);
-        // Writes only when the music is audible. The close and dismiss handlers restore it when
+        // Writes only when the music is audible. The close and dismiss handlers restore it unless
         // musicMuted is 1.
         if (AudioManager.Instance.VolumeMusic > 0)
         {

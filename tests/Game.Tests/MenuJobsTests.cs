@@ -142,6 +142,9 @@ public class MenuJobsTests : GameFixture
         Restart();
         Assert.Equal(0f, AudioManager.Instance.VolumeMusic);
         Assert.Equal(0f, AudioManager.Instance.VolumeSFX);
+        // a video ad that ends keeps the player's mute
+        Find<AdManager>().gameObject.SendMessage("OnAdComplete_AdColonyVideo", SendMessageOptions.RequireReceiver);
+        Assert.Equal(0f, AudioManager.Instance.VolumeMusic);
         Navigate(UIManager.PanelState.SETTINGS);
         settings = Find<PanelSettings>();
         Assert.Equal(UILoc.Localize("OFF"), settings.ToggleMusic.text);
