@@ -298,6 +298,7 @@ public class RunJobsTests : GameFixture
         EngineHost.Step();
         Assert.Equal(UIManager.PanelState.PAUSE_MENU, UIManager.CurrentPanelState);
         Assert.Equal(LevelManager.LevelState.PAUSED, LevelManager.State);
+        Assert.True(LevelManager.Instance.isGamePaused);
         float z = Player.position.z, time = Time.time;
         Wait(2f);
         Assert.Equal(z, Player.position.z);
@@ -308,6 +309,7 @@ public class RunJobsTests : GameFixture
         Click(Find<PanelPauseMenu>().ResumeButton.gameObject);
         Assert.Equal(UIManager.PanelState.HUD_DEFAULT, UIManager.CurrentPanelState);
         Assert.Equal(LevelManager.LevelState.GAME, LevelManager.State);
+        Assert.False(LevelManager.Instance.isGamePaused);
         Wait(3f);
         Assert.True(Player.position.z > z + 10f, "z " + Player.position.z);
 
