@@ -131,11 +131,11 @@ public class LowEndDetector
 		return 0;
 	}
 	
-	// Returns false if the graphics device name contains 540
+	// Returns true if the graphics device name contains 540
 	public static bool IsDevicePowerVR540()
 	{
 		// The check is case-sensitive and matches "540" anywhere in the raw device name.
-		return SystemInfo.graphicsDeviceName.Contains("540") ? false : true;
+		return SystemInfo.graphicsDeviceName.Contains("540") ? true : false;
 	}
 	
 	// Check if the device has low end quality
