@@ -820,9 +820,10 @@ public class ObjectManager : MonoBehaviour
 					objs = runningWeights[currentArea];
 
 					// If the previous segment forced this one's orientation, keep it that way
-					if (visibleSegmentTypes[i] == SegmentType.SHOOTING ||
-						visibleSegmentTypes[i] == SegmentType.BRANCHING ||
-						visibleSegmentTypes[i] == SegmentType.INTRO)
+					if (i == 0 ||
+						visibleSegmentTypes[i - 1] == SegmentType.SHOOTING ||
+						visibleSegmentTypes[i - 1] == SegmentType.BRANCHING ||
+						visibleSegmentTypes[i - 1] == SegmentType.INTRO)
 					{
 						segmentsReversed[i] = false;
 					}
