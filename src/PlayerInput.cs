@@ -64,6 +64,7 @@ public class PlayerInput : MonoBehaviour
 	Vector3 firstTouchPos = Vector2.zero;
 
 	void Start() {
+		_instance = this;
 		StartCoroutine("DelayedStart");
 	}
 
