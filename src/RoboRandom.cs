@@ -80,7 +80,7 @@ public static class RoboRandom
 		for ( int i = 0; i < ints.Length; i++ )
 		{
 			int hold = ints[ i ];
-			int randNum = UnityEngine.Random.Range( 0, ints.Length );
+			int randNum = UnityEngine.Random.Range( i, ints.Length );
 			ints[ i ] = ints[ randNum ];
 			ints[ randNum ] = hold;
 		}
