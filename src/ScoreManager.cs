@@ -264,6 +264,7 @@ public class ScoreManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        LiveTuning.LiveTuneUpdated -= RebuildCollections;
         if (_messageHandler != null)
         {
             _messageHandler.RemoveAll();
