@@ -19,10 +19,10 @@ public class AudioManagerSource : MonoBehaviour
 			_mute = value;
 			if(value == false) {
 				Debug.Log("Setting source back to "+lastVolume);
-				audioSource.volume = lastVolume;
+				AdjustVolume(lastVolume);
 			}
 			else {
-				lastVolume = audioSource.volume;
+				lastVolume = currentVolume;
 				AdjustVolume(0);
 			}
 		}
