@@ -1301,10 +1301,9 @@ public class GameManager : MonoBehaviour {
                         continue;
                     }
 
-                    // New attribute crafts always use the level-1 blueprint. updateCrafting
-                    // measures completion with the blueprint at the current attribute level plus
-                    // one, so these two can differ once the level is above zero.
-                    Craft.Attribute attrb = Craft.GetBlueprint(attrbType, 1);
+                    // The upgrade takes the attribute to its next level, the blueprint whose
+                    // Delay updateCrafting measures completion with.
+                    Craft.Attribute attrb = Craft.GetBlueprint(attrbType, SaveData.GetAttributeLevel(attrbType) + 1);
                     // S T A R T  C R A F T I N G
                     // Deduct Materials
                     foreach (Craft.Element e in attrb.Elements) {

@@ -388,7 +388,7 @@ public class PanelAttrbCraft : RGUIPanel
     {
         // Does nothing if this attribute is already crafting, so materials are never spent twice.
         if (GameManager.SaveData.AttribCrafting.ContainsKey(t)) { return; }
-        Craft.Attribute a = Craft.GetBlueprint(t, 1);
+        Craft.Attribute a = Craft.GetBlueprint(t, GameManager.SaveData.GetAttributeLevel(t) + 1);
         
         // Looping through materials.
         Craft.Element[] e = a.Elements;

@@ -80,11 +80,20 @@ public class MenuJobsTests : GameFixture
         foreach (Craft.Element e in first.Elements) Assert.Equal(0, Save.GetMaterialCount(e.Type));
         Save.AttribCrafting[shield] = Save.AttribCrafting[shield].AddSeconds(-first.Delay);
         Wait(1.5f);
+        Craft.Attribute second = Craft.GetBlueprint(shield, 2);
+        foreach (Craft.Element e in second.Elements) Save.AddMaterial(e.Type, e.Amount);
         Click(panel.CraftButton.gameObject);
         Assert.Equal(1, Save.GetAttributeLevel(shield));
 
+        // the second level spends its own recipe (twice the first's), then is rushed
+        Click(panel.CraftButton.gameObject);
+        Wait(0.5f);
+        foreach (Craft.Element e in second.Elements) Assert.Equal(0, Save.GetMaterialCount(e.Type));
+        Click(panel.CraftButton.gameObject);
+        Assert.Equal(2, Save.GetAttributeLevel(shield));
+
         // the rest for coins, up to the top level, where the button goes
-        for (int level = 2; level <= Craft.MAX_ATTRIBUTE_LEVEL; level++)
+        for (int level = 3; level <= Craft.MAX_ATTRIBUTE_LEVEL; level++)
         {
             int coins = Save.GetCoins();
             Click(panel.CraftButton.gameObject);
