@@ -122,6 +122,9 @@ public class PanelContinue : RGUIPanel
 			// Called after base.Intro so the meter starts at the current balance and doesn't count
 			// up from an old value.
 			this.UpdateCoinDisplay(true);
+
+			// The decision timer counts down from here; running out counts as quitting.
+			StartCoroutine("countdown");
 		}
 
 		public override void Outro(bool instant)

@@ -217,13 +217,12 @@ public class MenuJobsTests : GameFixture
         Assert.NotNull(opponent);
         Assert.Equal(MatchmakingStatus.WAITING_FOR_SEND_FIRST_MOVE, GameManager.MatchmakingStatus);
 
-        // the run, past the automatic restart, ends on a lane block; no continue
+        // the run, past the automatic restart, ends on a lane block; no continue: the decision timer runs out
         PlayerPhysics player = PlayerController.Instance.playerPhysics;
         for (int i = 0; i < 900 && player.UnitDistance < 150; i++) EngineHost.Step();
         ObjectManager.Instance.SpawnObstacle(ObjectManager.ObstacleType.HAZARD_LANE_1, new Vector3(player.position.x, 0f, player.position.z + 20f), Quaternion.identity);
         for (int i = 0; i < 300 && UIManager.CurrentPanelState != UIManager.PanelState.CONTINUE; i++) EngineHost.Step();
-        Click(Find<PanelContinue>().Quit.gameObject);
-        Wait(1f);
+        Wait(LiveTuning.LT_CONTINUE_RUN_DECISION_TIMER + 1f);
         Assert.Equal(UIManager.PanelState.ROUND_SUMMARY, UIManager.CurrentPanelState);
 
         // the move, as the match summary sends it (nothing in the flow calls that yet)

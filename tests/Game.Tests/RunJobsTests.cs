@@ -246,8 +246,10 @@ public class RunJobsTests : GameFixture
     {
         StartFreeRun();
         // past the distance where a bail only offers a retry, the run meets a jump hazard without jumping
+        // (the continue panel counts down meanwhile, so the test waits only until the bail)
         for (int i = 0; i < 600 && Player.UnitDistance <= LiveTuning.LT_AUTOMATIC_RESTART_DISTANCE; i++) EngineHost.Step();
-        Meet(SpawnAhead(ObjectManager.ObstacleType.HAZARD_JUMP_1), None);
+        SpawnAhead(ObjectManager.ObstacleType.HAZARD_JUMP_1);
+        for (int i = 0; i < 300 && !Player.isInBail; i++) EngineHost.Step();
         Assert.True(Player.isInBail);
         Wait(1.5f);
         Assert.Equal(UIManager.PanelState.CONTINUE, UIManager.CurrentPanelState);
@@ -262,7 +264,8 @@ public class RunJobsTests : GameFixture
         Assert.True(Player.UnitDistance > distance + 50, "distance " + Player.UnitDistance);
 
         // the second bail: this time the player cancels and gets the round summary
-        Meet(SpawnAhead(ObjectManager.ObstacleType.HAZARD_JUMP_1), None);
+        SpawnAhead(ObjectManager.ObstacleType.HAZARD_JUMP_1);
+        for (int i = 0; i < 300 && !Player.isInBail; i++) EngineHost.Step();
         Wait(1.5f);
         Assert.Equal(UIManager.PanelState.CONTINUE, UIManager.CurrentPanelState);
         int coins = GameManager.SaveData.GetCoins();
