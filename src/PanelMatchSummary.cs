@@ -230,7 +230,12 @@ public class PanelMatchSummary : RGUIPanel
 		QuitButton.Hide();
 		if(g == MainButton.gameObject)
 		{
-			if(GameManager.SaveData.TutorialSpinMiniGame)
+			// After a match the button sends the move; OnSendMove then offers the next step.
+			if(PersistentData.Opponent != null)
+			{
+				sendMove();
+			}
+			else if(GameManager.SaveData.TutorialSpinMiniGame)
 			{
 				MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("Free_Run_GameOver", "Quit", 
                	string.Empty, string.Empty, string.Empty)));
