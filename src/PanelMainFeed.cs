@@ -192,9 +192,12 @@ public class PanelMainFeed : RGUIPanel
 	public void Redraw()
 	{
 
-        // _data can be null before OnStart has run, for example when a list update arrives first.
+        // _data and _items can be null before OnStart has run, for example when a list update
+        // arrives first.
         if (_data == null)
             _data = new List<MatchData>();
+        if (_items == null)
+            _items = new List<MainFeedItem>();
 
 		
 		//update
