@@ -443,20 +443,23 @@ public class PanelMainFeed : RGUIPanel
 	//Android Login Event and Logout Event
 	private void OnAchievementLoginSuccess(string str)
 	{
-		// Navigates only if the sign-in came from the view-achievements button; the flag is never
-		// cleared here, so later sign-ins also navigate.
+		// Navigates only if the sign-in came from the view-achievements button; the flag is
+		// cleared when that sign-in ends, so later sign-ins do not navigate.
 		if (AchievementClick) MessageRouter.Instance.SendMessage(new UIManager.NavRequest(new Message.Header(), UIManager.PanelState.GPGS));
+		AchievementClick = false;
 		
 		AchievementButton.iconName = "icon_M_playgames";
 	}
 	
 	private void OnAchievementLoginFailure(string str)
 	{
+		AchievementClick = false;
 		AchievementButton.iconName = "icon_GooglePlusIcon";
 	}
 	
 	private void OnAchievementLogout()
 	{
+		AchievementClick = false;
 		AchievementButton.iconName = "icon_GooglePlusIcon";
 	}
 	
