@@ -51,7 +51,7 @@ public class PanelRoundSummary : RGUIPanel {
 
     /// <summary>
     /// Every intro restarts from a clean state: running tallies are stopped, the content is moved
-    /// one screen height below view and the button is parked above its rest position.
+    /// one screen height below view and the button is disabled and parked above its rest position.
     /// </summary>
     public override void Intro(bool instant) {
         AdManager.ShowFloatAd("YOUR_FLOAT_AD_UNIT_ID");
@@ -59,6 +59,7 @@ public class PanelRoundSummary : RGUIPanel {
         StopAllCoroutines();
         LevelManager.Instance.AttemptStateChange(LevelManager.LevelState.ENDGAME);
         MainButton.top = - 24f;
+        MainButton.isEnabled = false;
         MainContent.transform.localPosition = new Vector3(0f, - _screen.y, 0f);
         AudioManager.Instance.StopAudio(AudioManager.SourceType.PLAYER_STATE);
         // The final score is read before coins are added and the rows are reset, so the tally
@@ -116,8 +117,7 @@ public class PanelRoundSummary : RGUIPanel {
         }
 
         yield return new WaitForSeconds(0.5f);
-        // The total starts from _displayScore, which is never reset in this class, so a later
-        // intro may tally from the previous total.
+        // The total tallies up from zero, where initializeScores set it.
         float scoref_1 = _finalScore;
         int step_1 = Mathf.Max(1, (int)(scoref_1 * 0.05f));
         while (_displayScore != _finalScore) {
@@ -176,6 +176,7 @@ public class PanelRoundSummary : RGUIPanel {
         DistanceScore.bonus = null;
         ArcheryScore.score = ScoreManager.ArcheryScore;
         ArcheryScore.bonus = null;
+        _displayScore = 0;
         TotalScore.text = string.Format("{0:n0}", _displayScore);
     }
 
