@@ -553,10 +553,10 @@ public class PanelArrowCraft : RGUIPanel
             UIExplosion.transform.position = _current.transform.position + new Vector3(-0.21875f, 0, -0.15625f);
             UIExplosion.Play();
 
-            //ANALYTICS
+            //ANALYTICS: the counts before and after (the arrows are already added) and the coins spent
             int currentCoins = GameManager.SaveData.GetCoins();
-            String analyticsVariable = _current.arrow.Type.ToString() + ";" + GameManager.SaveData.GetArrowCount(_current.arrow.Type).ToString() + ";" + (_current.arrow.Value + GameManager.SaveData.GetArrowCount(_current.arrow.Type)).ToString();
-            MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Robomodo.Util.Message.Header(), new AnalyticEvent("Instant_ArrowRush", analyticsVariable, "1", Craft.GetRushCost(_current.arrow).ToString(), currentCoins.ToString())));
+            String analyticsVariable = _current.arrow.Type.ToString() + ";" + (GameManager.SaveData.GetArrowCount(_current.arrow.Type) - _current.arrow.Value).ToString() + ";" + GameManager.SaveData.GetArrowCount(_current.arrow.Type).ToString();
+            MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Robomodo.Util.Message.Header(), new AnalyticEvent("Instant_ArrowRush", analyticsVariable, "1", cost.ToString(), currentCoins.ToString())));
 
             Refresh();
         }
