@@ -579,8 +579,10 @@ public class PanelLeaderboard : RGUIPanel
 
 	private void onLBUpdated()
 	{
-		// Refreshes the pinned row even when the visible mode ignores this update.
+		// Refreshes the pinned row even when the visible mode ignores this update; district mode
+		// keeps the player's rank at -1, as setFilter sets it.
 		if( Leaderboard.Player != null ) PlayerItem.data = new Leaderboard.Entry( Leaderboard.Player );
+		if( _mode == Leaderboard.Mode.DISTRICT && PlayerItem.data != null ) { PlayerItem.data.rank = -1; PlayerItem.Redraw(); }
 
 		// A global or friends update does not reload while district mode is showing, and the
 		// district handler only reloads in district mode.
