@@ -58,12 +58,13 @@ public class PanelSplash : RGUIPanel
 		
 		log( "Splash Transitioning!" );
 		
-		// Continues even without a tap; a tap followed by this timeout sends the navigation twice.
+		// Continues even without a tap; a tap before this stops the coroutine, so it navigates once.
 		OnContinue( null );
 	}
 	
 	private void OnContinue( GameObject g = null )
 	{
+		StopCoroutine( "animate" );
 		UIManager.PanelState target = UIManager.PanelState.MAIN_MENU;
 
 		string uniqueKey = PlayerPrefs.GetString("PB_userId", null);
