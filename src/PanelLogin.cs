@@ -191,12 +191,12 @@ public class PanelLogin : RGUIPanel
 		_target = UserLoginStatus.LOGGED_IN_FACEBOOK;
 		UIManager.PlayAudio(UIManager.Audio.MENU);
 
-		// Analytic: Login Success
+		// Analytic: Login tapped (GameManager records the success once the login is made)
 		MessageRouter.Instance.SendMessage(
 			new AnalyticEventMessage 
 			(
 				new Message.Header(), 
-				new AnalyticEvent("FTUE_FBLogin", "LoginSuccess")
+				new AnalyticEvent("FTUE_FBLogin", "Login")
 			)
 		);
         
