@@ -80,11 +80,20 @@ public class MenuJobsTests : GameFixture
         foreach (Craft.Element e in first.Elements) Assert.Equal(0, Save.GetMaterialCount(e.Type));
         Save.AttribCrafting[shield] = Save.AttribCrafting[shield].AddSeconds(-first.Delay);
         Wait(1.5f);
+        Craft.Attribute second = Craft.GetBlueprint(shield, 2);
+        foreach (Craft.Element e in second.Elements) Save.AddMaterial(e.Type, e.Amount);
         Click(panel.CraftButton.gameObject);
         Assert.Equal(1, Save.GetAttributeLevel(shield));
 
+        // the second level spends its own recipe (twice the first's), then is rushed
+        Click(panel.CraftButton.gameObject);
+        Wait(0.5f);
+        foreach (Craft.Element e in second.Elements) Assert.Equal(0, Save.GetMaterialCount(e.Type));
+        Click(panel.CraftButton.gameObject);
+        Assert.Equal(2, Save.GetAttributeLevel(shield));
+
         // the rest for coins, up to the top level, where the button goes
-        for (int level = 2; level <= Craft.MAX_ATTRIBUTE_LEVEL; level++)
+        for (int level = 3; level <= Craft.MAX_ATTRIBUTE_LEVEL; level++)
         {
             int coins = Save.GetCoins();
             Click(panel.CraftButton.gameObject);
@@ -229,13 +238,12 @@ public class MenuJobsTests : GameFixture
         Assert.NotNull(opponent);
         Assert.Equal(MatchmakingStatus.WAITING_FOR_SEND_FIRST_MOVE, GameManager.MatchmakingStatus);
 
-        // the run, past the automatic restart, ends on a lane block; no continue
+        // the run, past the automatic restart, ends on a lane block; no continue: the decision timer runs out
         PlayerPhysics player = PlayerController.Instance.playerPhysics;
         for (int i = 0; i < 900 && player.UnitDistance < 150; i++) EngineHost.Step();
         ObjectManager.Instance.SpawnObstacle(ObjectManager.ObstacleType.HAZARD_LANE_1, new Vector3(player.position.x, 0f, player.position.z + 20f), Quaternion.identity);
         for (int i = 0; i < 300 && UIManager.CurrentPanelState != UIManager.PanelState.CONTINUE; i++) EngineHost.Step();
-        Click(Find<PanelContinue>().Quit.gameObject);
-        Wait(1f);
+        Wait(LiveTuning.LT_CONTINUE_RUN_DECISION_TIMER + 1f);
         Assert.Equal(UIManager.PanelState.ROUND_SUMMARY, UIManager.CurrentPanelState);
 
         // the move, as the match summary sends it (nothing in the flow calls that yet)
