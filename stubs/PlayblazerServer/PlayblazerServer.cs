@@ -60,9 +60,9 @@ public class PlayblazerServer
 
     class Req
     {
-        public Dictionary<string, string> P = new Dictionary<string, string>();
-        public Dictionary<string, string> F = new Dictionary<string, string>();
-        public string this[string key] => F.TryGetValue(key, out string v) ? v : null;
+        public Dictionary<string, string> PathArgs = new Dictionary<string, string>();
+        public Dictionary<string, string> Fields = new Dictionary<string, string>();
+        public string this[string key] => Fields.TryGetValue(key, out string v) ? v : null;
     }
 
     readonly Dictionary<string, Profile> _profiles = new Dictionary<string, Profile>();
@@ -105,7 +105,7 @@ public class PlayblazerServer
             ("POST session/challenge/{mode}/{id}/check", CheckChallenge),
             ("POST session/challenge/{mode}/{id}/new", NewChallenge),
             ("POST session/challenge/{sess}/{mode}/{id}/reply", ChallengeReply),
-            ("POST session/{sess}/{mode}/{id}/delete", q => { DeleteSession(User(q), q.P["sess"]); return Ok(); }),
+            ("POST session/{sess}/{mode}/{id}/delete", q => { DeleteSession(User(q), q.PathArgs["sess"]); return Ok(); }),
             ("POST session/{mode}/{id}/bulk_delete", BulkDelete),
             ("POST leaderboards", GlobalLeaderboard),
             ("POST leaderboards/user/{mode}/{id}", UserLeaderboard),
@@ -158,15 +158,15 @@ public class PlayblazerServer
         int query = path.IndexOf('?');
         if (query >= 0)
         {
-            ReadUrlEncoded(path.Substring(query + 1), q.F);
+            ReadUrlEncoded(path.Substring(query + 1), q.Fields);
             path = path.Substring(0, query);
         }
         if (http.HasEntityBody)
         {
             string body = new StreamReader(http.InputStream, Encoding.UTF8).ReadToEnd();
             string type = http.ContentType ?? "";
-            if (type.StartsWith("multipart/form-data")) ReadMultipart(body, type, q.F);
-            else ReadUrlEncoded(body, q.F);
+            if (type.StartsWith("multipart/form-data")) ReadMultipart(body, type, q.Fields);
+            else ReadUrlEncoded(body, q.Fields);
         }
         // The first path segment is the app id.
         string[] segments = path.Trim('/').Split('/').Skip(1).Select(WebUtility.UrlDecode).ToArray();
@@ -175,7 +175,7 @@ public class PlayblazerServer
         JsonObject reply;
         try
         {
-            Func<Req, JsonObject> handle = FindRoute(http.HttpMethod, segments, q.P);
+            Func<Req, JsonObject> handle = FindRoute(http.HttpMethod, segments, q.PathArgs);
             if (handle == null)
             {
                 httpStatus = 404;
@@ -268,8 +268,8 @@ public class PlayblazerServer
 
     Profile Find(string mode, string id) => _profiles.TryGetValue(mode + "/" + id, out Profile p) ? p : null;
 
-    Profile User(Req q) => Find(q.P["mode"], q.P["id"])
-        ?? throw new ApiError(-10001, "PROFILE_NOT_FOUND", "No profile " + q.P["mode"] + "/" + q.P["id"]);
+    Profile User(Req q) => Find(q.PathArgs["mode"], q.PathArgs["id"])
+        ?? throw new ApiError(-10001, "PROFILE_NOT_FOUND", "No profile " + q.PathArgs["mode"] + "/" + q.PathArgs["id"]);
 
     IEnumerable<Profile> FriendsOf(Profile p) =>
         p.Attr("fbid") == null ? Enumerable.Empty<Profile>() : _profiles.Values.Where(o => o != p && o.Attr("fbid") != null);
@@ -277,7 +277,7 @@ public class PlayblazerServer
     List<Session> OpenSessions(Profile p) => _sessions.Where(s => !s.Completed && s.Side(p) >= 0).ToList();
 
     static Dictionary<string, string> Prefixed(Req q, string prefix) =>
-        q.F.Where(kv => kv.Key.StartsWith(prefix)).ToDictionary(kv => kv.Key.Substring(prefix.Length), kv => kv.Value);
+        q.Fields.Where(kv => kv.Key.StartsWith(prefix)).ToDictionary(kv => kv.Key.Substring(prefix.Length), kv => kv.Value);
 
     static JsonObject Attribs(Profile p, bool all)
     {
@@ -324,7 +324,7 @@ public class PlayblazerServer
 
     JsonObject CreateProfile(Req q)
     {
-        string mode = q.P["mode"], id = q.P["id"];
+        string mode = q.PathArgs["mode"], id = q.PathArgs["id"];
         if (string.IsNullOrEmpty(mode) || string.IsNullOrEmpty(id)) throw new ApiError(-10002, "INVALID_PARAMS", "mode and id needed");
         if (Find(mode, id) != null) throw new ApiError(-10004, "PROFILE_EXISTS", "Profile already exists");
         Profile p = new Profile { Mode = mode, Id = id };
@@ -598,7 +598,7 @@ public class PlayblazerServer
     JsonObject ChallengeReply(Req q)
     {
         Profile me = User(q);
-        Session s = _sessions.FirstOrDefault(x => x.Id == q.P["sess"] && x.Side(me) >= 0)
+        Session s = _sessions.FirstOrDefault(x => x.Id == q.PathArgs["sess"] && x.Side(me) >= 0)
             ?? throw new ApiError(-40001, "SESSION_NOT_FOUND", "No such session");
         int side = s.Side(me);
         if (s.Completed || s.Rounds[side] != null) throw new ApiError(-40002, "NOT_YOUR_TURN", "Your round is already in");
