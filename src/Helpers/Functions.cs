@@ -18,11 +18,10 @@ namespace Helpers {
 		/// <returns></returns>
 		public static T GetRandomEnum<T>() 
 		{
-			var A = Enum.GetValues(typeof(T));
+			var values = Enum.GetValues(typeof(T));
 			// Uniform pick, assuming RoboRandom.Range has an exclusive upper bound like Unity's
 			// Range.
-			T V = (T)A.GetValue(RoboRandom.Range(0, A.Length));
-			return V;
+			return (T)values.GetValue(RoboRandom.Range(0, values.Length));
 		}
 	
 		/// <summary>
@@ -30,42 +29,42 @@ namespace Helpers {
 		/// </summary>
 		public static List<T> GetRandomEnums<T>(int num, List<T> ignore = null)
 		{
-			var A = Enum.GetValues(typeof(T));
+			var values = Enum.GetValues(typeof(T));
 			List<T> retList = new List<T>();
 			
 			if (ignore != null)
 			{
 				// The bound assumes every ignore entry is a distinct enum value. Duplicates or
-				// non-members inflate the count, which can then over-draw from iA.
-				if (num <= A.Length - ignore.Count)
+				// non-members inflate the count, which can then over-draw from the remaining list.
+				if (num <= values.Length - ignore.Count)
 				{
 					// Picked values are removed from this copy so none is drawn twice.
-					List<T> iA = new List<T>((T[])A);	
+					List<T> remaining = new List<T>((T[])values);	
 					
 					foreach (T t in ignore)
 					{
-						iA.Remove(t);						
+						remaining.Remove(t);						
 					}
 					
 					for(int i = 0; i < num; i++)
 					{
-						int index		= RoboRandom.Range(0, iA.Count);
-						retList.Add((T)iA[index]);
-						iA.RemoveAt(index);
+						int index		= RoboRandom.Range(0, remaining.Count);
+						retList.Add(remaining[index]);
+						remaining.RemoveAt(index);
 					}
 				}
 			}
 			else
 			{
-				if(num <= A.Length)
+				if(num <= values.Length)
 				{
-					List<T> iA = new List<T>((T[])A);	
+					List<T> remaining = new List<T>((T[])values);	
 
 					for(int i = 0; i < num; i++)
 					{
-						int index		= RoboRandom.Range(0, iA.Count);
-						retList.Add((T)iA[index]);
-						iA.RemoveAt(index);
+						int index		= RoboRandom.Range(0, remaining.Count);
+						retList.Add(remaining[index]);
+						remaining.RemoveAt(index);
 					}
 				}
 				else
@@ -255,17 +254,17 @@ namespace Helpers {
 		/// </summary>
 		public static bool Deserialize<T>(Dictionary<string, object> data, ref T obj) {
 
-			bool makeJsonSerializable = false;
+			bool isJsonSerializable = false;
 			var customAttribs	= typeof(T).GetCustomAttributes(true);
 			foreach(Attribute customAttrib in customAttribs)
 			{
 				if(customAttrib is JSONSerializable)
 				{
-					makeJsonSerializable	= true;
+					isJsonSerializable	= true;
 				}
 			}
 
-			if(!makeJsonSerializable)
+			if(!isJsonSerializable)
 			{
 				return false;
 			}
