@@ -7,7 +7,7 @@ using MiniJSON;
 
 public class PlayerSaveData {
 	
-	private const string SAVE_FOLDER_NAME = "save";
+	private const string SAVE_FILE_NAME = "save";
 	
 	private const int MAX_ATTRIB_LEVEL		= 5;
 	/// <summary>
@@ -412,8 +412,8 @@ public class PlayerSaveData {
 		}
 		return _district;
 	}
-	public void SetDistrict(int dis) {
-		_district = dis;
+	public void SetDistrict(int district) {
+		_district = district;
 	}
 	
 	/// <summary>
@@ -464,7 +464,6 @@ public class PlayerSaveData {
 	}	
 	
 	public void UpdateMatchData(int matchesToAdd, int winsToAdd) {
-		float achievementProgress	= 0;
 		_total_Match	+= matchesToAdd;
 		_total_Match_Win += winsToAdd;
 		UpdateAllAchievements(false, false);
@@ -591,8 +590,6 @@ public class PlayerSaveData {
 	}
 	
 	public void updateScoreData(int score, int distance, int sparkAmt, int sparkScore, int targetAmt) {
-		float achievementProgress = 0;
-
 		//Add our total values
 		_total_Score 			+= score;
 		_total_Distance 		+= distance;
@@ -621,13 +618,13 @@ public class PlayerSaveData {
 		
 		int plantTotal = debugKatnissCollect + debugPrimroseCollect + debugRueCollect + debugDaisyCollect + debugDandelionCollect;
 		int arrowTotal = debugNetCollect + debugSolenoidCollect + debugCoalCollect;
-		int produceToal = debugWoodCollect + debugBreadCollect + debugMetalCollect;
+		int produceTotal = debugWoodCollect + debugBreadCollect + debugMetalCollect;
 		
 		// The run's material count comes from the per-type collect counters rather than from the
 		// inventory. The counters therefore need resetting between runs, through
 		// ResetCollectedMaterialCount, or the same pickups are added to _total_Materials again on
 		// the next run.
-		int runTotal = plantTotal + arrowTotal + produceToal;
+		int runTotal = plantTotal + arrowTotal + produceTotal;
 
 		_total_Materials += runTotal;
 		
@@ -878,7 +875,7 @@ public class PlayerSaveData {
 	/// </summary>
 	private void SaveStringToBinary(string packedJSON) {
 		// Save to local path
-		Stream stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FOLDER_NAME), FileMode.Create);	
+		Stream stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FILE_NAME), FileMode.Create);	
 		Welderix.Util.GameFormatter formatter = new Welderix.Util.GameFormatter();
 		formatter.Serialize(stream, packedJSON);				
 		stream.Close();
@@ -988,7 +985,7 @@ public class PlayerSaveData {
 	private void LoadFromLocalBinary() {
 		Stream stream = null;
 		try {  
-			stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FOLDER_NAME), FileMode.Open);
+			stream = File.Open(Path.Combine(Application.persistentDataPath, SAVE_FILE_NAME), FileMode.Open);
 			Welderix.Util.GameFormatter formatter = new Welderix.Util.GameFormatter();
 			
 			string packedJSON = (string)formatter.Deserialize(stream);
@@ -1008,7 +1005,6 @@ public class PlayerSaveData {
 	/// </summary>
 	public bool LoadFromCloudString(string packedJSON) {	
 		try {
-			var saveData		= packedJSON;
 			var dict 			= Json.Deserialize(packedJSON) as Dictionary<string, System.Object>;	
 			UnpackObject(dict);
 			return true;
