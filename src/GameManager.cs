@@ -861,8 +861,7 @@ public class GameManager : MonoBehaviour {
         GoOnline();
 
         // For Push Notifications in Playblazer REST API
-        string token = string.Empty;
-        token = PushNotificationManager.GetGcmRegistrationId();
+        string token = PushNotificationManager.GetGcmRegistrationId();
         if (!string.IsNullOrEmpty(token)) {
             Debug.Log("Sending Push Token");
             PlayblazerManager.Instance.RegisterDeviceToken(PlayblazerManager.USER_LOGIN_ID, PlayblazerManager.USER_LOGIN_MODE, token);
@@ -958,12 +957,12 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    void OnSuccess_GetProfileDetails(PB_Profile profiles) {
+    void OnSuccess_GetProfileDetails(PB_Profile profile) {
         _retryConnectionCount = 0; 
-        currentlyLoadedProfile = profiles;
+        currentlyLoadedProfile = profile;
 
-        if (profiles.extras != null && profiles.extras.ContainsKey("save_data")) {
-            string data = profiles.extras["save_data"] as string;
+        if (profile.extras != null && profile.extras.ContainsKey("save_data")) {
+            string data = profile.extras["save_data"] as string;
             if (_bShowLogs)
             {
                 Debug.Log("Found Cloud save data! \nData: " + data);
@@ -984,16 +983,16 @@ public class GameManager : MonoBehaviour {
             }
         }
 
-        if (profiles.mode == "fb" && !string.IsNullOrEmpty(profiles.fbId)) {
+        if (profile.mode == "fb" && !string.IsNullOrEmpty(profile.fbId)) {
             if (_bShowLogs)
             {
-                Debug.Log("Setting file Owner to fbId: " + profiles.fbId);
+                Debug.Log("Setting file Owner to fbId: " + profile.fbId);
             }
-            SaveData.SetOwner(profiles.fbId);
+            SaveData.SetOwner(profile.fbId);
         }
 
-        if (!string.IsNullOrEmpty(profiles.district)) {
-            SaveData.SetDistrict(FacebookFriend.ParseDistrict(profiles.district));
+        if (!string.IsNullOrEmpty(profile.district)) {
+            SaveData.SetDistrict(FacebookFriend.ParseDistrict(profile.district));
         }
         else {
             if (_bShowLogs)
@@ -1475,9 +1474,7 @@ public class GameManager : MonoBehaviour {
     }
     
     private static string GetDeviceID() {
-        string output          = "no_device_id";
-        
-        output = DeviceUtility.DeviceUtilityManager.GetDeviceAndroidId();
+        string output = DeviceUtility.DeviceUtilityManager.GetDeviceAndroidId();
         
         // An empty Android id is replaced by the "no_device_id" sentinel that
         // CreateGuestAccountAndLogin refuses.
@@ -1951,14 +1948,14 @@ public class GameManager : MonoBehaviour {
         float common    = LiveTuning.LT_SPAWN_COMMON_PERCENT;
         // Cumulative thresholds. For example, common 0.6 and uncommon 0.3 give rare a 0.1 share.
         float uncommon  = (common + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT);
-        float type      = UnityEngine.Random.Range(0f, 1f);
+        float roll      = UnityEngine.Random.Range(0f, 1f);
 
         List<Craft.MaterialType> choices = new List<Craft.MaterialType>();
-        if(type < common) {
+        if(roll < common) {
             choices.Add(Craft.MaterialType.Bread);
             choices.Add(Craft.MaterialType.Metal);
             choices.Add(Craft.MaterialType.Wood);
-        } else if(type >= common && type < uncommon) {
+        } else if(roll >= common && roll < uncommon) {
             choices.Add(Craft.MaterialType.Net);
             choices.Add(Craft.MaterialType.Solenoid);
             choices.Add(Craft.MaterialType.Coal);
