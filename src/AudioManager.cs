@@ -89,14 +89,14 @@ public class AudioManager : MonoBehaviour
             go.transform.parent = gameObject.transform;
             go.name = ((SourceType)i).ToString() + "_Source";
             audioSources[i] = go.GetComponent<AudioManagerSource>();
-            // Index 8 is SourceType.MUSIC, so the music channel starts at the music volume and
-            // every other channel starts at the effects volume.
-            audioSources[i].AdjustVolume(i != 8 ? _volumeSFX : _volumeMusic);
+            // The music channel starts at the music volume and every other channel starts at the
+            // effects volume.
+            audioSources[i].AdjustVolume(i != (int)SourceType.MUSIC ? _volumeSFX : _volumeMusic);
         }
         
         // initialize UI audio
-        GameObject globAudio = (GameObject)Resources.Load("Audio/UI_Audio", typeof(GameObject));
-        go = (GameObject)Instantiate(globAudio);
+        GameObject uiAudioPrefab = (GameObject)Resources.Load("Audio/UI_Audio", typeof(GameObject));
+        go = (GameObject)Instantiate(uiAudioPrefab);
         go.transform.parent = gameObject.transform;
         _uiAudio = go.GetComponent<UIAudio>();
         _uiAudio.Initialize();
@@ -110,8 +110,8 @@ public class AudioManager : MonoBehaviour
     {
         GameObject go;
         // initialize Level Audio
-        GameObject globAudio = (GameObject)Resources.Load("Audio/Global_Audio", typeof(GameObject));
-        go = (GameObject)Instantiate(globAudio);
+        GameObject globalAudioPrefab = (GameObject)Resources.Load("Audio/Global_Audio", typeof(GameObject));
+        go = (GameObject)Instantiate(globalAudioPrefab);
         go.transform.parent = gameObject.transform;
         _globalAudio = go.GetComponent<GlobalAudio>();
         _globalAudio.Initialize();
