@@ -63,13 +63,13 @@ public class AudioManagerSource : MonoBehaviour
 		}
 	}
 	bool blastValue;
-	public void PlayAudioQueued(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0) {
+	public void PlayAudioQueued(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0) {
 		if(!Mute) {
 			currentClipVolume = volume;
 			// Cancels any running queue or fade, so that only one coroutine drives this source's
 			// volume.
 			StopAllCoroutines();
-			StartCoroutine(QueueAudio(clipName, volume*currentVolume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
+			StartCoroutine(QueueAudio(clip, volume*currentVolume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
 		}
 	}
 	
@@ -93,7 +93,7 @@ public class AudioManagerSource : MonoBehaviour
 	/// Waits for the delay, then fades out or stops the current clip. It then starts the new clip
 	/// with an optional fade-in, and an optional fade-out before the clip's end.
 	/// </summary>
-	IEnumerator QueueAudio(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay) {
+	IEnumerator QueueAudio(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay) {
 		if(delay > 0)
 			yield return new WaitForSeconds(delay);
 			
@@ -115,7 +115,6 @@ public class AudioManagerSource : MonoBehaviour
 			audioSource.Stop();
 		}
 		
-		AudioClip clip = clipName;
 		if(clip != null)
 		{
 			audioSource.clip = clip;
