@@ -44,12 +44,12 @@ public class GlobalAudio : MonoBehaviour
 	/// Replaces the dictionary on every call. Add throws on a duplicate or null groupID. A null
 	/// array throws once the empty dictionary is already assigned.
 	/// </summary>
-	void LoadDictionary(ref Dictionary<string,AudioGroup> dictionary, AudioGroup[] audioGroup) 
+	void LoadDictionary(ref Dictionary<string,AudioGroup> dictionary, AudioGroup[] audioGroups) 
 	{
 		dictionary = new Dictionary<string, AudioGroup>();
-		foreach (AudioGroup a in audioGroup) 
+		foreach (AudioGroup group in audioGroups) 
 		{
-			dictionary.Add(a.groupID, a);
+			dictionary.Add(group.groupID, group);
 		}
 	}
 }
