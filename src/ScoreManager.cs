@@ -202,16 +202,16 @@ public class ScoreManager : MonoBehaviour
             {
                 // Starts at zero, so spark pickups earn nothing extra here unless the spark bonus
                 // is one of the active bonuses.
-                float sparkMultiplier = 0f;
+                float sparkBonus = 0f;
 
                 if (IsActiveBonus(BonusType.SparkBonus))
                 {
                     // Example: 300 raw spark points with a spark bonus of 0.2 yields 60 more
                     // points.
-                    sparkMultiplier = sparkScoreTracker * GetActiveBonus(BonusType.SparkBonus);
+                    sparkBonus = sparkScoreTracker * GetActiveBonus(BonusType.SparkBonus);
                 }
 
-                sparkScore = Mathf.RoundToInt(sparkMultiplier);
+                sparkScore = Mathf.RoundToInt(sparkBonus);
             }
 
             return sparkScore;
@@ -318,15 +318,15 @@ public class ScoreManager : MonoBehaviour
         // Draws over every BonusType and keeps the first ACTIVE_BONUS_COUNT, so with 9 types 3
         // distinct bonuses become active.
         int len = System.Enum.GetNames(typeof(BonusType)).Length;
-        int[] arr = RoboRandom.SampleRemove(len, len);
-        RoboRandom.Shuffle(arr);
+        int[] bonusOrder = RoboRandom.SampleRemove(len, len);
+        RoboRandom.Shuffle(bonusOrder);
 
         for (int i = 0; i < ACTIVE_BONUS_COUNT; ++i)
         {
-            BonusType t = (BonusType)arr[i];
+            BonusType t = (BonusType)bonusOrder[i];
             // Each picked bonus gets its own weighted rank, chosen using the LT_RANK weights.
-            int r = (int)Helpers.Functions.Choose<Helpers.WeightedObject>(WEIGHTED_RANKS).obj;
-            _activeBonus.Add(new ScoreBonus(t, r));
+            int rank = (int)Helpers.Functions.Choose<Helpers.WeightedObject>(WEIGHTED_RANKS).obj;
+            _activeBonus.Add(new ScoreBonus(t, rank));
 
             _activeFlags |= 1 << (int)t;
         }
@@ -382,8 +382,7 @@ public class ScoreManager : MonoBehaviour
 
             if (BONUS_VALUE.ContainsKey(bt))
             {
-                float rat = BONUS_VALUE[bt];
-                val = Mathf.RoundToInt(rat);
+                val = Mathf.RoundToInt(BONUS_VALUE[bt]);
 
                 if (IsActiveBonus(bt))
                 {
@@ -407,8 +406,7 @@ public class ScoreManager : MonoBehaviour
 
             if (BONUS_VALUE.ContainsKey(bt))
             {
-                float rat = BONUS_VALUE[bt];
-                val = Mathf.RoundToInt(rat);
+                val = Mathf.RoundToInt(BONUS_VALUE[bt]);
             }
         }
 
