@@ -39,9 +39,9 @@ public class LowEndDetector
 	private static int[] m_powerVRPixelRate	= new int[] {100, 200, 200, 400, 1000, 1000, 1000, 1000, 1000};
 	
 	// Tegra pixelrate
-	private static int[] m_tegraVRID		= new int[] {2, 3, 4};
+	private static int[] m_tegraID		= new int[] {2, 3, 4};
 	/// <summary>
-	/// Parallel to m_tegraVRID by index.
+	/// Parallel to m_tegraID by index.
 	/// </summary>
 	private static int[] m_tegraPixelRate	= new int[] {150, 300, 500};
 	
@@ -55,20 +55,20 @@ public class LowEndDetector
 		
 		foreach (Match match in matches)
 		{
-			string val = match.Groups[0].ToString();
+			string digits = match.Groups[0].ToString();
 			// A number too large for int stays -1. That never matches an id, so the loop moves on
 			// to the next number.
-			int templ = -1;
+			int number = -1;
 			try
 			{
-				templ = int.Parse(val);
+				number = int.Parse(digits);
 			}
 			catch
 			{
 			}
 			for (int i = 0; i < a_id.Length; i++)
 			{
-				if(a_id[i] == templ)
+				if(a_id[i] == number)
 				{
 					return i;
 				}
@@ -125,7 +125,7 @@ public class LowEndDetector
 		}
 		else if(a_name.Contains("tegra"))
 		{
-			return GetPixelRate(a_name, m_tegraVRID, m_tegraPixelRate);
+			return GetPixelRate(a_name, m_tegraID, m_tegraPixelRate);
 		}
 		// An unrecognized GPU gives 0 and is then classified as LOW.
 		return 0;
