@@ -8,13 +8,13 @@ public static class StackOperations <T>
 	/// <summary>
 	/// Leaves exactly one copy of the value, and that copy is on top.
 	/// </summary>
-	public static void PushExclusive( ref Stack <T> stack, T enumType )
+	public static void PushExclusive( ref Stack <T> stack, T value )
 	{
-		RemoveAllInstances( ref stack, enumType );
-		stack.Push( enumType );
+		RemoveAllInstances( ref stack, value );
+		stack.Push( value );
 	}
 
-	public static void RemoveAllInstances( ref Stack <T> stack, T enumType )
+	public static void RemoveAllInstances( ref Stack <T> stack, T value )
 	{
 		Stack <T> temp = new Stack <T>();
 		int cnt = stack.Count;
@@ -23,7 +23,7 @@ public static class StackOperations <T>
 		{
 			T hold = stack.Pop( );
 
-			if ( !hold.Equals( enumType ) )
+			if ( !hold.Equals( value ) )
 				temp.Push( hold );
 		}
 
