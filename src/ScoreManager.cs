@@ -519,7 +519,7 @@ public class ScoreManager : MonoBehaviour
         {
             AudioManager.Instance.PlayAudio( AudioManager.SourceType.USERINTERFACEINGAME, "actionBonus", false, 1f );
             
-            EffectsManager.Instance.PlayScoreEffect(points, PlayerController.Instance.playerPhysics.transform, new Vector3(0, 0, 0), true);
+            EffectsManager.Instance.PlayScoreEffect(points, PlayerController.Instance.playerPhysics.transform, Vector3.zero, true);
             bonus = true;
 
             if (isActiveActionBonus(msg.Action))
@@ -563,7 +563,7 @@ public class ScoreManager : MonoBehaviour
             
             if (!bonus)
             {
-                EffectsManager.Instance.PlayScoreEffect(points, PlayerController.Instance.playerPhysics.transform, new Vector3(0, 0, 0), false); 
+                EffectsManager.Instance.PlayScoreEffect(points, PlayerController.Instance.playerPhysics.transform, Vector3.zero, false); 
             }
             
             scoreActionTracker += points;
