@@ -60,7 +60,7 @@ public static class RoboRandom
 
 		for ( int i = maxNum; i > 0; i-- )
 		{
-			float prob = ( float )iNumSamples / ( float )i;
+			float prob = ( float )iNumSamples / i;
 			float roll = useSeed ? ( float )_random.NextDouble( ) : UnityEngine.Random.value;
 			if ( roll < prob )
 				ret[ --iNumSamples ] = i - 1;
