@@ -351,7 +351,7 @@ public class PanelArrowCraft : RGUIPanel
             if (haveEnoughMaterials(item))
             {
                 // icon not shown
-                CraftButton.text = UILoc.Localize("Craft") + " x" + string.Format("{0:n0}", blueprint.Value); ;
+                CraftButton.text = UILoc.Localize("Craft") + " x" + string.Format("{0:n0}", blueprint.Value);
                 CraftButton.Pulse(1.0f, 0);
                 CraftButton.Unpulse();
                 btn.onClick = onClickCraft;
@@ -366,7 +366,7 @@ public class PanelArrowCraft : RGUIPanel
                 int cost = Craft.GetInstantCost(item.arrow);
                 // Example: a cost of 1200 and a blueprint value of 5 show "1,200 Instant x5"; the
                 // format uses the current culture's group separator.
-                CraftButton.text = string.Format("{0:n0}", cost) + " " + UILoc.Localize("Instant") + " x" + string.Format("{0:n0}", blueprint.Value); ;
+                CraftButton.text = string.Format("{0:n0}", cost) + " " + UILoc.Localize("Instant") + " x" + string.Format("{0:n0}", blueprint.Value);
                 CraftButton.Pulse(1.0f, 0);
                 CraftButton.Unpulse();
                 btn.onClick = onClickInstant;
@@ -442,16 +442,14 @@ public class PanelArrowCraft : RGUIPanel
 
         while (dEnd > GameManager.GameDateTime)
         {
-            // Despite its name, this holds the time remaining, not the time elapsed.
-            TimeSpan elapsed = dEnd - GameManager.GameDateTime;
+            TimeSpan remaining = dEnd - GameManager.GameDateTime;
         
             // update progress bar
-            ItemDesc.text = UILoc.Localize("Crafting") + "... " + RGUITools.Timestamp(elapsed.TotalSeconds, false);
+            ItemDesc.text = UILoc.Localize("Crafting") + "... " + RGUITools.Timestamp(remaining.TotalSeconds, false);
             double delay = _current.arrow.Delay;
             // Example: Delay 600 s with 150 s left gives 0.75. The 0.01 floor keeps the bar
             // visible at the start. A Delay of 0 would divide by zero.
-            float p = Mathf.Max((float)((delay-elapsed.TotalSeconds) / delay),0.01f);
-            ProgressBar.progress = p;
+            ProgressBar.progress = Mathf.Max((float)((delay-remaining.TotalSeconds) / delay),0.01f);
             ProgressBar.transform.localScale = new Vector3(0.8f, 1, 1);
 
             yield return new WaitForSeconds(PROGRESS_UPDATE_TICK);
@@ -546,7 +544,7 @@ public class PanelArrowCraft : RGUIPanel
         {            
             UIManager.PlayAudio(UIManager.Audio.UPGRADE);
             Craft.Arrow blueprint = Craft.GetBlueprint(_current.arrow.Type);
-            // An instant craft never consumes materials in the shown code.
+            // An instant craft consumes no materials.
             GameManager.SaveData.AddArrows(blueprint.Type, blueprint.Value);
             GameManager.SaveData.Save(false);
 
