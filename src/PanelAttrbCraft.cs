@@ -33,7 +33,7 @@ public class PanelAttrbCraft : RGUIPanel
     public ParticleSystem    UIExplosion;
     
     private readonly Vector3 DRAG_INIT_POSITION = new Vector3(-136,-662,-1);
-    private readonly Vector4 DRAG_INIT_CLIPPING = new Vector4(0, 20, (int) PanelAttrbCraft.RIGHT_COLUMN_X, 822);
+    private readonly Vector4 DRAG_INIT_CLIPPING = new Vector4(0, 20, RIGHT_COLUMN_X, 822);
 
     private Welderix.Util.MessageRouter.Handler _messageHandler;
     private List<CraftMaterialItem> _materials;
@@ -259,7 +259,7 @@ public class PanelAttrbCraft : RGUIPanel
             int level = GameManager.SaveData.GetAttributeLevel(types[i]);
             // Each row shows the blueprint for the next level, clamped to 1 to 5, so a level 5 row
             // shows level 5 again and isMaxedOut hides the button.
-            int nextLevel = Mathf.Clamp(level + 1, 1, 5);
+            int nextLevel = Mathf.Clamp(level + 1, 1, Craft.MAX_ATTRIBUTE_LEVEL);
             item.attribute = Craft.GetBlueprint(types[i], nextLevel);
             item.level = nextLevel;
             UIEventListener e = UIEventListener.Get(item.Button.gameObject);
@@ -370,16 +370,16 @@ public class PanelAttrbCraft : RGUIPanel
     private bool isMaxedOut(CraftAttrbItem item)
     {
         // Level 5 is the cap, the same as the clamp in drawAttributes.
-        return GameManager.SaveData.GetAttributeLevel(item.attribute.Type) >= 5;
+        return GameManager.SaveData.GetAttributeLevel(item.attribute.Type) >= Craft.MAX_ATTRIBUTE_LEVEL;
     }
     private bool haveEnoughMaterials(CraftAttrbItem item)
     {
-        Craft.Element[] e = item.attribute.Elements;
-        for (int i = 0, l = e.Length; i < l; i++)
+        Craft.Element[] elements = item.attribute.Elements;
+        for (int i = 0, l = elements.Length; i < l; i++)
         {
-            Craft.Element s = e[i];
+            Craft.Element element = elements[i];
             // An attribute with no elements always counts as affordable.
-            if (s.Amount > GameManager.SaveData.GetMaterialCount(s.Type)) { return false; }
+            if (element.Amount > GameManager.SaveData.GetMaterialCount(element.Type)) { return false; }
         }
         return true;
     }
@@ -388,18 +388,18 @@ public class PanelAttrbCraft : RGUIPanel
     {
         // Does nothing if this attribute is already crafting, so materials are never spent twice.
         if (GameManager.SaveData.AttribCrafting.ContainsKey(t)) { return; }
-        Craft.Attribute a = Craft.GetBlueprint(t, GameManager.SaveData.GetAttributeLevel(t) + 1);
+        Craft.Attribute blueprint = Craft.GetBlueprint(t, GameManager.SaveData.GetAttributeLevel(t) + 1);
         
         // Looping through materials.
-        Craft.Element[] e = a.Elements;
-        for (int i = 0, l = e.Length; i < l; i++)
+        Craft.Element[] elements = blueprint.Elements;
+        for (int i = 0, l = elements.Length; i < l; i++)
         {
-            GameManager.SaveData.SpendMaterial(e[i].Type, e[i].Amount);
+            GameManager.SaveData.SpendMaterial(elements[i].Type, elements[i].Amount);
         }
         
         // The start time in game time; updateCraftProgress adds the blueprint Delay to it to find
         // the end.
-        GameManager.SaveData.AttribCrafting.Add(a.Type, GameManager.GameDateTime);      // Adding the specific time.
+        GameManager.SaveData.AttribCrafting.Add(blueprint.Type, GameManager.GameDateTime);      // Adding the specific time.
 
         GameManager.SaveData.Save(false);                                               // Save.
         Refresh();                                                                      // Re-populate.
@@ -414,17 +414,16 @@ public class PanelAttrbCraft : RGUIPanel
         System.DateTime dEnd  = dInit.AddSeconds(_current.attribute.Delay);
         while (dEnd > GameManager.GameDateTime)
         {
-            System.TimeSpan t = dEnd - GameManager.GameDateTime;
-            ItemDesc.text = UILoc.Localize("Upgrading") + "... " + RGUITools.Timestamp(t.TotalSeconds, false);
+            System.TimeSpan remaining = dEnd - GameManager.GameDateTime;
+            ItemDesc.text = UILoc.Localize("Upgrading") + "... " + RGUITools.Timestamp(remaining.TotalSeconds, false);
             double delay = _current.attribute.Delay;
             // Fraction done, at least 0.01 so the bar is never empty; with a 3600 s delay and 900
-            // s left, p is 0.75.
-            float p = Mathf.Max((float) ((delay-t.TotalSeconds)/(delay)), 0.01f);
-            ProgressBar.progress = p;
+            // s left, it is 0.75.
+            ProgressBar.progress = Mathf.Max((float) ((delay-remaining.TotalSeconds)/(delay)), 0.01f);
 			ProgressBar.transform.localScale = new Vector3(0.8f, 1.0f, 1.0f);
             // The loop ends once game time passes the end; the state change itself waits for
             // another Refresh.
-            yield return new WaitForSeconds(1.0f);
+            yield return new WaitForSeconds(PROGRESS_UPDATE_TICK);
         }
     }
     #endregion
