@@ -254,14 +254,13 @@ public class PanelFTUECraft : RGUIPanel
 			
 			while(endTime > DateTime.UtcNow)
 			{
-				TimeSpan t = endTime - DateTime.UtcNow;
-				this.ItemDesc.text = UILoc.Localize("Crafting") + "... " + RGUITools.Timestamp(t.TotalSeconds, false);
+				TimeSpan remaining = endTime - DateTime.UtcNow;
+				this.ItemDesc.text = UILoc.Localize("Crafting") + "... " + RGUITools.Timestamp(remaining.TotalSeconds, false);
 				
 				double delay = LiveTuning.LT_FTUE_CRAFT_TIME;
 				// Progress is elapsed time over total time, with a floor of 0.01 so the bar is
 				// never empty. For example, with 60 seconds total and 45 left it shows 0.25.
-				float p = Mathf.Max((float)((delay - t.TotalSeconds) / delay), 0.01f);
-				this.ProgressBar.progress = p;
+				this.ProgressBar.progress = Mathf.Max((float)((delay - remaining.TotalSeconds) / delay), 0.01f);
 				
 				yield return new WaitForSeconds(1f);
 			}
@@ -345,11 +344,11 @@ public class PanelFTUECraft : RGUIPanel
 					GameManager.SaveData.AddArrows(bp_arrow.Type, bp_arrow.Value);
 					this.StartCoroutine("completeArrowFTUE");
 
-					string tmp = bp_arrow.Type.ToString() + ";" + bp_arrow.Value.ToString();
-                    MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("Craft_Arrows", tmp, string.Empty, string.Empty, string.Empty)));
+					string analyticsVariable = bp_arrow.Type.ToString() + ";" + bp_arrow.Value.ToString();
+                    MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("Craft_Arrows", analyticsVariable, string.Empty, string.Empty, string.Empty)));
 
-					int c = GameManager.SaveData.GetCoins();
-					MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("ArrowRush", bp_arrow.Type.ToString(), 1.ToString(), Craft.GetRushCost(bp_arrow).ToString(), c.ToString())));
+					int currentCoins = GameManager.SaveData.GetCoins();
+					MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("ArrowRush", bp_arrow.Type.ToString(), 1.ToString(), Craft.GetRushCost(bp_arrow).ToString(), currentCoins.ToString())));
 					break;
 				case Mode.ATTRIBUTE:
 					// Take spoils of rush
@@ -364,10 +363,10 @@ public class PanelFTUECraft : RGUIPanel
 					GameManager.SaveData.IncreaseAttribute(this.FTUE_ATTRB);
 					this.StartCoroutine("completeAttrbFTUE");
                     MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("Upgrade_Skills", bp_attrb.Type.ToString(), string.Empty, string.Empty, string.Empty)));
-					// Reuses the variable c declared in the ARROW case. In C# its scope covers the
-					// whole switch block.
-					c = GameManager.SaveData.GetCoins();
-					MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("UpgradeRush", bp_attrb.Type.ToString(), 1.ToString(), Craft.GetRushCost(bp_attrb).ToString(), c.ToString())));
+					// Reuses the variable currentCoins declared in the ARROW case. In C# its scope
+					// covers the whole switch block.
+					currentCoins = GameManager.SaveData.GetCoins();
+					MessageRouter.Instance.SendMessage(new AnalyticEventMessage(new Message.Header(), new AnalyticEvent("UpgradeRush", bp_attrb.Type.ToString(), 1.ToString(), Craft.GetRushCost(bp_attrb).ToString(), currentCoins.ToString())));
 					break;
 				default:
 					return;
