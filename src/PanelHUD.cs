@@ -556,11 +556,11 @@ public class PanelHUD : RGUIPanel
 		public int ScoreDelta;
 		public string BonusIcon;	// icon -- null for normal situation
 		
-		public ScoreUpdate(Header h, int total, int delta, string type = null) : base(h)
+		public ScoreUpdate(Header h, int total, int delta, string bonusIcon = null) : base(h)
 		{
 			ScoreTotal = total;
 			ScoreDelta = delta;
-			BonusIcon = type;
+			BonusIcon = bonusIcon;
 		}
 	}
 	
