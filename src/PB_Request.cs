@@ -17,9 +17,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_CREATE_PROFILE:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("profile/{0}/{1}/new", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("profile/{0}/{1}/new", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -42,10 +42,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_PROFILE:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
 				// WWW Get request. So not filling form.
-				string res = string.Format("profile/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("profile/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}?{3}={4}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res, 
 					"secret_key", PlayblazerManager.SECRET_KEY);
@@ -101,9 +101,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SET_FB_TOKEN:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("social/graph/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("social/graph/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}/token", PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 
 				this.form = null;
@@ -129,9 +129,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_UPDATE_PROFILE:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("profile/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("profile/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -155,9 +155,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SET_USER_LOGIN:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("profile/{0}/{1}/login", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("profile/{0}/{1}/login", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -203,9 +203,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SET_USER_LOGOUT:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("profile/{0}/{1}/logout", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("profile/{0}/{1}/logout", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -221,9 +221,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_NOTIFICATIONS:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("notifications/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("notifications/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -244,9 +244,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_FRIEND_LIST:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("social/graph/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("social/graph/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -278,9 +278,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_RANDOM_PROFILES:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("lobby/{0}/{1}/random", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("lobby/{0}/{1}/random", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -325,7 +325,7 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SEND_NEW_CHALLENGE:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string oppn_mode = reqData["oppn_mode"].ToString();
 				string oppn_userId = reqData["oppn_userId"].ToString();
 				string score = reqData["score"].ToString();
@@ -334,7 +334,7 @@ public partial class PB_Request
 				PlayblazerManager.PB_DebugLog(reqData);
 				PlayblazerManager.PB_DebugLog("*******************************************************");
 
-				string res = string.Format("session/challenge/{0}/{1}/new", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("session/challenge/{0}/{1}/new", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -373,7 +373,7 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SEND_CHALLENGE_REPLY:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string sessId = reqData["sessId"].ToString();
 				string score = reqData["score"].ToString();
 
@@ -381,7 +381,7 @@ public partial class PB_Request
 				PlayblazerManager.PB_DebugLog(reqData);
 				PlayblazerManager.PB_DebugLog("*******************************************************");
 
-				string res = string.Format("session/challenge/{0}/{1}/{2}/reply", sessId, mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("session/challenge/{0}/{1}/{2}/reply", sessId, mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -418,11 +418,11 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_CHECK_CHALLENGE_POSSIBLITY:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string oppn_mode = reqData["oppn_mode"].ToString();
 				string oppn_userId = reqData["oppn_userId"].ToString();
 				
-				string res = string.Format("session/challenge/{0}/{1}/check", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("session/challenge/{0}/{1}/check", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -440,10 +440,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_USER_LEADERBOARD:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string type = reqData["type"].ToString();
 				
-				string res = string.Format("leaderboards/user/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("leaderboards/user/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -566,9 +566,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SET_PROFILE_SCORES:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
-				string res = string.Format("scores/profile/{0}/{1}/set", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("scores/profile/{0}/{1}/set", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -592,10 +592,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_REGISTER_DEVICE_TOKEN:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string device_id = reqData["device_id"].ToString();
 				
-				string res = string.Format("notifications/push/{0}/{1}/register", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("notifications/push/{0}/{1}/register", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -613,9 +613,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_UN_REGISTER_DEVICE_TOKEN:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("notifications/push/{0}/{1}/unregister", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("notifications/push/{0}/{1}/unregister", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -645,10 +645,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_PROFILE_SCORES:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
 				// WWW Get request. So not filling form.
-				string res = string.Format("scores/profile/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("scores/profile/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}?{3}={4}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res, 
 					"secret_key", PlayblazerManager.SECRET_KEY);
@@ -661,9 +661,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_POST_NOTIFICATION:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
-				string res = string.Format("notifications/{0}/{1}/post", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("notifications/{0}/{1}/post", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -696,10 +696,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_WALLET_CURRENCY:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
 				// WWW Get request. So not filling form.
-				string res = string.Format("wallet/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("wallet/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}?{3}={4}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res, 
 					"secret_key", PlayblazerManager.SECRET_KEY);
@@ -713,9 +713,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_CREDIT_WALLET_CURRENCY:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
-				string res = string.Format("wallet/{0}/{1}/credit", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("wallet/{0}/{1}/credit", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -744,9 +744,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_DEBIT_WALLET_CURRENCY:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
-				string res = string.Format("wallet/{0}/{1}/debit", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("wallet/{0}/{1}/debit", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -775,10 +775,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_WEEKLY_RESULTS:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 
 				// WWW Get request. So not filling form.
-				string res = string.Format("leagues/last/results/{0}/{1}", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("leagues/last/results/{0}/{1}", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}?{3}={4}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res, 
 					"secret_key", PlayblazerManager.SECRET_KEY);
@@ -793,13 +793,13 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_DELETE_SESSION:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string sessId = reqData["sessId"].ToString();
 
 				this.extraInfo = string.Empty + sessId;
 				PlayblazerManager.PB_DebugLog("extraInfo := " + this.extraInfo);
 
-				string res = string.Format("session/{0}/{1}/{2}/delete", sessId, mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("session/{0}/{1}/{2}/delete", sessId, mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -815,13 +815,13 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_BULK_DELETE_SESSIONS:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string sessions = reqData["sessions"].ToString();
 
 				this.extraInfo = string.Empty + sessions;
 				PlayblazerManager.PB_DebugLog("extraInfo := " + this.extraInfo);
 
-				string res = string.Format("session/{0}/{1}/bulk_delete", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("session/{0}/{1}/bulk_delete", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -839,10 +839,10 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_SEND_GIFT_REQUEST:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string gift = reqData["gift"].ToString();
 
-				string res = string.Format("gifts/{0}/{1}/request/new", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("gifts/{0}/{1}/request/new", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -864,9 +864,9 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_GET_GIFT_REQUEST_LIST:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				
-				string res = string.Format("gifts/{0}/{1}/list", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("gifts/{0}/{1}/list", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
@@ -899,11 +899,11 @@ public partial class PB_Request
 			case PlayblazerRequest.PB_REPLY_GIFT_REQUEST:
 			{
 				string mode = reqData["mode"].ToString();
-				string escapedUserId = reqData["userId"].ToString();
+				string userId = reqData["userId"].ToString();
 				string request_id = reqData["request_id"].ToString();
 				string resp = reqData["resp"].ToString();
 				
-				string res = string.Format("gifts/{0}/{1}/request/reply", mode, WWW.EscapeURL(escapedUserId));
+				string res = string.Format("gifts/{0}/{1}/request/reply", mode, WWW.EscapeURL(userId));
 				this.url = string.Format("{0}{1}/{2}", 
 					PlayblazerManager.BASE_URL, PlayblazerManager.APP_ID, res);
 		
