@@ -1341,9 +1341,9 @@ public partial class PB_Request
 																					{
 																						// The token kind is captured before the value is
 																						// read, because r8.Read below replaces both.
-																						string foundKey = r8.Token.ToString();
+																						string tokenKind = r8.Token.ToString();
 																						string key = r8.Value.ToString();
-																						if(foundKey == "PropertyName" && key != null && key != string.Empty)
+																						if(tokenKind == "PropertyName" && key != null && key != string.Empty)
 																						{
 																							// This one Read moves to the value of key. The
 																							// branches below either walk an object from there or
@@ -1602,9 +1602,9 @@ public partial class PB_Request
 																				{		
 																					while(r8.Read() && r8.Token.ToString() != "ObjectEnd")
 																					{
-																						string foundKey = r8.Token.ToString();
+																						string tokenKind = r8.Token.ToString();
 																						string key = r8.Value.ToString();
-																						if(foundKey == "PropertyName" && key != null && key != string.Empty)
+																						if(tokenKind == "PropertyName" && key != null && key != string.Empty)
 																						{
 																							r8.Read();
 																							if(key=="sess_scores" && r8.Token.ToString()=="ObjectStart")
