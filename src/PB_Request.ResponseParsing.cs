@@ -2783,8 +2783,8 @@ public partial class PB_Request
 						else if(r10.Value.ToString() == "random")
 						{
 							// This compares the same value that the enclosing test matched, so
-							// bIsValid is always true here.
-							bool bIsValid = r10.Value.ToString() == "random";
+							// bIsRandom is always true here.
+							bool bIsRandom = r10.Value.ToString() == "random";
 							r10.Read();
 							if(r10.Token.ToString()=="ObjectStart")
 							{
@@ -2933,7 +2933,7 @@ public partial class PB_Request
 															}
 														}
 													}
-													if(bIsValid)
+													if(bIsRandom)
 													{
 														if(profileList == null)
 															profileList = new System.Collections.Generic.List<PB_Profile>();
