@@ -5718,7 +5718,7 @@ public partial class PB_Request
 								{
 									if(r33.Token.ToString()=="ObjectStart")
 									{
-										PB_GiftRequest temp =  new PB_GiftRequest();
+										PB_GiftRequest giftRequest =  new PB_GiftRequest();
 										while(r33.Read() && r33.Token.ToString() != "ObjectEnd")
 										{
 											if(r33.Token.ToString() == "PropertyName")
@@ -5731,7 +5731,7 @@ public partial class PB_Request
 													r33.Read();
 													if(r33.Token.ToString()=="String" && r33.Value != null)
 													{
-														temp.giftId = r33.Value.ToString();
+														giftRequest.giftId = r33.Value.ToString();
 													}
 												}
 												else if(r33.Value.ToString()=="extra")
@@ -5748,7 +5748,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.gift = r33.Value.ToString();
+																		giftRequest.gift = r33.Value.ToString();
 																	}
 																}
 																else
@@ -5757,9 +5757,9 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		if(temp.custom == null)
-																			temp.custom = new Hashtable();
-																		temp.custom.Add(key, r33.Value.ToString());
+																		if(giftRequest.custom == null)
+																			giftRequest.custom = new Hashtable();
+																		giftRequest.custom.Add(key, r33.Value.ToString());
 																	}
 																}
 															}
@@ -5780,7 +5780,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.expiry_timestamp = System.Convert.ToInt64(r33.Value.ToString());
+																		giftRequest.expiry_timestamp = System.Convert.ToInt64(r33.Value.ToString());
 																	}
 																}
 																else if(r33.Value.ToString()=="time_str")
@@ -5788,7 +5788,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.expiry_time_str = r33.Value.ToString();
+																		giftRequest.expiry_time_str = r33.Value.ToString();
 																	}
 																}
 															}
@@ -5809,7 +5809,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.fbId = r33.Value.ToString();
+																		giftRequest.fbId = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()=="deviceid")
@@ -5817,7 +5817,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.deviceId = r33.Value.ToString();
+																		giftRequest.deviceId = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "mode")
@@ -5825,7 +5825,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.mode = r33.Value.ToString();
+																		giftRequest.mode = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "first_name")
@@ -5833,7 +5833,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.first_name = r33.Value.ToString();
+																		giftRequest.first_name = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "last_name")
@@ -5841,7 +5841,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.last_name = r33.Value.ToString();
+																		giftRequest.last_name = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "picture_url")
@@ -5849,7 +5849,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.icon_url = r33.Value.ToString();
+																		giftRequest.icon_url = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "district")
@@ -5857,7 +5857,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.district = r33.Value.ToString();
+																		giftRequest.district = r33.Value.ToString();
 																	}
 																}
 																else
@@ -5866,16 +5866,16 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		if(temp.extra == null)
-																			temp.extra = new Hashtable();
-																		temp.extra.Add(key,r33.Value.ToString());
+																		if(giftRequest.extra == null)
+																			giftRequest.extra = new Hashtable();
+																		giftRequest.extra.Add(key,r33.Value.ToString());
 																	}		
 																}													
 															}
 														}
-														if(temp != null)
+														if(giftRequest != null)
 														{
-															temp.setMode();
+															giftRequest.setMode();
 														}
 													}
 												}
@@ -5884,13 +5884,13 @@ public partial class PB_Request
 										
 										// Gift requests without an id are dropped. The list is
 										// created here too, in case no status or count came first.
-										if(temp != null && temp.giftId != null)
+										if(giftRequest != null && giftRequest.giftId != null)
 										{
 											if(giftList == null)
 											{
 												giftList = new System.Collections.Generic.List <PB_GiftRequest>();
 											}
-											giftList.Add(temp);
+											giftList.Add(giftRequest);
 										}
 									}
 								}
