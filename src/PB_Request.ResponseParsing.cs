@@ -5051,7 +5051,7 @@ public partial class PB_Request
 
 				System.Collections.Generic.List<string> bulkFailedRequestsList = null;
 				
-				System.Collections.Generic.List<string> bulkFailedResponseList = null;
+				System.Collections.Generic.List<string> deletedSessionIds = null;
 				
 				while(!bFoundError28 && r28.Read())
 				{
@@ -5070,9 +5070,9 @@ public partial class PB_Request
 							{
 								// An ok status creates an empty result list, so a reply without
 								// failed_count returns an empty list, not null.
-								if(bulkFailedResponseList == null)
+								if(deletedSessionIds == null)
 								{
-									bulkFailedResponseList = new System.Collections.Generic.List<string>();
+									deletedSessionIds = new System.Collections.Generic.List<string>();
 								}
 							}
 						}
@@ -5092,11 +5092,11 @@ public partial class PB_Request
 								{
 									foreach(string sessid in origReq)
 									{
-										if(bulkFailedResponseList == null)
+										if(deletedSessionIds == null)
 										{
-											bulkFailedResponseList = new System.Collections.Generic.List<string>();
+											deletedSessionIds = new System.Collections.Generic.List<string>();
 										}
-										bulkFailedResponseList.Add(sessid);
+										deletedSessionIds.Add(sessid);
 									}	
 								}
 								else
@@ -5178,9 +5178,8 @@ public partial class PB_Request
 										}
 									}
 																
-									// The result holds the sent ids that are not listed as failed,
-									// despite the variable's name. For example, sent [a,b,c] with
-									// failed [b] returns [a,c].
+									// The result holds the sent ids that are not listed as failed.
+									// For example, sent [a,b,c] with failed [b] returns [a,c].
 									if(bulkFailedRequestsList != null)
 									{								
 										foreach(string sessid in origReq)
@@ -5198,11 +5197,11 @@ public partial class PB_Request
 											}
 											if(!bFailedOnServer)
 											{
-												if(bulkFailedResponseList == null)
+												if(deletedSessionIds == null)
 												{
-													bulkFailedResponseList = new System.Collections.Generic.List<string>();
+													deletedSessionIds = new System.Collections.Generic.List<string>();
 												}
-												bulkFailedResponseList.Add(sessid);
+												deletedSessionIds.Add(sessid);
 											}
 										}
 										// The failed list is cleared so it cannot be reused in a
@@ -5217,7 +5216,7 @@ public partial class PB_Request
 					}
 				}
 				if(data == null)
-					data = bulkFailedResponseList;
+					data = deletedSessionIds;
 				break;
 			case PlayblazerRequest.PB_GET_WEEKLY_RESULTS:
 				LitJson.JsonReader r29 = new LitJson.JsonReader(jsonString);
