@@ -181,8 +181,8 @@ public class PB_Notifications {
 		if(notifyType == PB_NotificationsType.NONE) {
 			return (this.notificationType == notifyType);
 		} else {
-			PB_NotificationsType temp = notifyType & this.notificationType;
-			if(temp == 0) {
+			PB_NotificationsType sharedFlags = notifyType & this.notificationType;
+			if(sharedFlags == 0) {
 				return false;
 			} else {
 				return true;
@@ -195,8 +195,8 @@ public class PB_Notifications {
 	/// false.
 	/// </summary>
 	public bool isDataPresent(PB_NotificationsType notifyType) {
-		PB_NotificationsType temp = notifyType & this.notificationType;
-		if(temp != 0) {
+		PB_NotificationsType sharedFlags = notifyType & this.notificationType;
+		if(sharedFlags != 0) {
 			switch(notifyType) {
 				case PB_NotificationsType.NEW_CHALLENGE:
 					return (this.new_challenge_updates != null && this.new_challenge_updates.Count > 0);
