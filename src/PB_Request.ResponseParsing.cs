@@ -1341,9 +1341,9 @@ public partial class PB_Request
 																					{
 																						// The token kind is captured before the value is
 																						// read, because r8.Read below replaces both.
-																						string foundKey = r8.Token.ToString();
+																						string tokenKind = r8.Token.ToString();
 																						string key = r8.Value.ToString();
-																						if(foundKey == "PropertyName" && key != null && key != string.Empty)
+																						if(tokenKind == "PropertyName" && key != null && key != string.Empty)
 																						{
 																							// This one Read moves to the value of key. The
 																							// branches below either walk an object from there or
@@ -1602,9 +1602,9 @@ public partial class PB_Request
 																				{		
 																					while(r8.Read() && r8.Token.ToString() != "ObjectEnd")
 																					{
-																						string foundKey = r8.Token.ToString();
+																						string tokenKind = r8.Token.ToString();
 																						string key = r8.Value.ToString();
-																						if(foundKey == "PropertyName" && key != null && key != string.Empty)
+																						if(tokenKind == "PropertyName" && key != null && key != string.Empty)
 																						{
 																							r8.Read();
 																							if(key=="sess_scores" && r8.Token.ToString()=="ObjectStart")
@@ -2783,8 +2783,8 @@ public partial class PB_Request
 						else if(r10.Value.ToString() == "random")
 						{
 							// This compares the same value that the enclosing test matched, so
-							// bIsValid is always true here.
-							bool bIsValid = r10.Value.ToString() == "random";
+							// bIsRandom is always true here.
+							bool bIsRandom = r10.Value.ToString() == "random";
 							r10.Read();
 							if(r10.Token.ToString()=="ObjectStart")
 							{
@@ -2933,7 +2933,7 @@ public partial class PB_Request
 															}
 														}
 													}
-													if(bIsValid)
+													if(bIsRandom)
 													{
 														if(profileList == null)
 															profileList = new System.Collections.Generic.List<PB_Profile>();
@@ -5051,7 +5051,7 @@ public partial class PB_Request
 
 				System.Collections.Generic.List<string> bulkFailedRequestsList = null;
 				
-				System.Collections.Generic.List<string> bulkFailedResponseList = null;
+				System.Collections.Generic.List<string> deletedSessionIds = null;
 				
 				while(!bFoundError28 && r28.Read())
 				{
@@ -5070,9 +5070,9 @@ public partial class PB_Request
 							{
 								// An ok status creates an empty result list, so a reply without
 								// failed_count returns an empty list, not null.
-								if(bulkFailedResponseList == null)
+								if(deletedSessionIds == null)
 								{
-									bulkFailedResponseList = new System.Collections.Generic.List<string>();
+									deletedSessionIds = new System.Collections.Generic.List<string>();
 								}
 							}
 						}
@@ -5092,11 +5092,11 @@ public partial class PB_Request
 								{
 									foreach(string sessid in origReq)
 									{
-										if(bulkFailedResponseList == null)
+										if(deletedSessionIds == null)
 										{
-											bulkFailedResponseList = new System.Collections.Generic.List<string>();
+											deletedSessionIds = new System.Collections.Generic.List<string>();
 										}
-										bulkFailedResponseList.Add(sessid);
+										deletedSessionIds.Add(sessid);
 									}	
 								}
 								else
@@ -5178,9 +5178,8 @@ public partial class PB_Request
 										}
 									}
 																
-									// The result holds the sent ids that are not listed as failed,
-									// despite the variable's name. For example, sent [a,b,c] with
-									// failed [b] returns [a,c].
+									// The result holds the sent ids that are not listed as failed.
+									// For example, sent [a,b,c] with failed [b] returns [a,c].
 									if(bulkFailedRequestsList != null)
 									{								
 										foreach(string sessid in origReq)
@@ -5198,11 +5197,11 @@ public partial class PB_Request
 											}
 											if(!bFailedOnServer)
 											{
-												if(bulkFailedResponseList == null)
+												if(deletedSessionIds == null)
 												{
-													bulkFailedResponseList = new System.Collections.Generic.List<string>();
+													deletedSessionIds = new System.Collections.Generic.List<string>();
 												}
-												bulkFailedResponseList.Add(sessid);
+												deletedSessionIds.Add(sessid);
 											}
 										}
 										// The failed list is cleared so it cannot be reused in a
@@ -5217,7 +5216,7 @@ public partial class PB_Request
 					}
 				}
 				if(data == null)
-					data = bulkFailedResponseList;
+					data = deletedSessionIds;
 				break;
 			case PlayblazerRequest.PB_GET_WEEKLY_RESULTS:
 				LitJson.JsonReader r29 = new LitJson.JsonReader(jsonString);
@@ -5718,7 +5717,7 @@ public partial class PB_Request
 								{
 									if(r33.Token.ToString()=="ObjectStart")
 									{
-										PB_GiftRequest temp =  new PB_GiftRequest();
+										PB_GiftRequest giftRequest =  new PB_GiftRequest();
 										while(r33.Read() && r33.Token.ToString() != "ObjectEnd")
 										{
 											if(r33.Token.ToString() == "PropertyName")
@@ -5731,7 +5730,7 @@ public partial class PB_Request
 													r33.Read();
 													if(r33.Token.ToString()=="String" && r33.Value != null)
 													{
-														temp.giftId = r33.Value.ToString();
+														giftRequest.giftId = r33.Value.ToString();
 													}
 												}
 												else if(r33.Value.ToString()=="extra")
@@ -5748,7 +5747,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.gift = r33.Value.ToString();
+																		giftRequest.gift = r33.Value.ToString();
 																	}
 																}
 																else
@@ -5757,9 +5756,9 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		if(temp.custom == null)
-																			temp.custom = new Hashtable();
-																		temp.custom.Add(key, r33.Value.ToString());
+																		if(giftRequest.custom == null)
+																			giftRequest.custom = new Hashtable();
+																		giftRequest.custom.Add(key, r33.Value.ToString());
 																	}
 																}
 															}
@@ -5780,7 +5779,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.expiry_timestamp = System.Convert.ToInt64(r33.Value.ToString());
+																		giftRequest.expiry_timestamp = System.Convert.ToInt64(r33.Value.ToString());
 																	}
 																}
 																else if(r33.Value.ToString()=="time_str")
@@ -5788,7 +5787,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		temp.expiry_time_str = r33.Value.ToString();
+																		giftRequest.expiry_time_str = r33.Value.ToString();
 																	}
 																}
 															}
@@ -5809,7 +5808,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.fbId = r33.Value.ToString();
+																		giftRequest.fbId = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()=="deviceid")
@@ -5817,7 +5816,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.deviceId = r33.Value.ToString();
+																		giftRequest.deviceId = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "mode")
@@ -5825,7 +5824,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.mode = r33.Value.ToString();
+																		giftRequest.mode = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "first_name")
@@ -5833,7 +5832,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.first_name = r33.Value.ToString();
+																		giftRequest.first_name = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "last_name")
@@ -5841,7 +5840,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.last_name = r33.Value.ToString();
+																		giftRequest.last_name = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "picture_url")
@@ -5849,7 +5848,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.icon_url = r33.Value.ToString();
+																		giftRequest.icon_url = r33.Value.ToString();
 																	}
 																}
 																else if(r33.Value.ToString()== "district")
@@ -5857,7 +5856,7 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Token.ToString()=="String" && r33.Value != null)
 																	{
-																		temp.district = r33.Value.ToString();
+																		giftRequest.district = r33.Value.ToString();
 																	}
 																}
 																else
@@ -5866,16 +5865,16 @@ public partial class PB_Request
 																	r33.Read();
 																	if(r33.Value != null)
 																	{
-																		if(temp.extra == null)
-																			temp.extra = new Hashtable();
-																		temp.extra.Add(key,r33.Value.ToString());
+																		if(giftRequest.extra == null)
+																			giftRequest.extra = new Hashtable();
+																		giftRequest.extra.Add(key,r33.Value.ToString());
 																	}		
 																}													
 															}
 														}
-														if(temp != null)
+														if(giftRequest != null)
 														{
-															temp.setMode();
+															giftRequest.setMode();
 														}
 													}
 												}
@@ -5884,13 +5883,13 @@ public partial class PB_Request
 										
 										// Gift requests without an id are dropped. The list is
 										// created here too, in case no status or count came first.
-										if(temp != null && temp.giftId != null)
+										if(giftRequest != null && giftRequest.giftId != null)
 										{
 											if(giftList == null)
 											{
 												giftList = new System.Collections.Generic.List <PB_GiftRequest>();
 											}
-											giftList.Add(temp);
+											giftList.Add(giftRequest);
 										}
 									}
 								}
