@@ -193,10 +193,10 @@ public class PanelNavbar : RGUIPanel
 		/*
 		 * Defaults
 		 */
-		int exclusions = 0;
-		// Starts with SETTINGS and REDEEM_CODE excluded; the loop below clears the bit of any
+		int optionMask = 0;
+		// Starts with SETTINGS and REDEEM_CODE listed; the loop below clears the bit of any
 		// option tied to the current panel.
-		exclusions = PopupList.Option.SETTINGS|PopupList.Option.REDEEM_CODE;
+		optionMask = PopupList.Option.SETTINGS|PopupList.Option.REDEEM_CODE;
 		
 		// find current state option and set bit mask
 		foreach(PopupList.Option option in PopupList.Option.Index)
@@ -204,8 +204,8 @@ public class PanelNavbar : RGUIPanel
 			if(_state == option.State)
 			{
 				// Clears bits only; an option that matches the current state is taken out of the
-				// exclusion set if it was in it.
-				exclusions &= ~option;	
+				// list if it was in it.
+				optionMask &= ~option;	
 			}
 		}
 		
@@ -215,13 +215,13 @@ public class PanelNavbar : RGUIPanel
 		if(_state == UIManager.PanelState.MAIN_MENU)
 		{
 			// The main menu also clears the CREATE_MATCH and FREE_RUN bits.
-			exclusions &= ~PopupList.Option.CREATE_MATCH;
-			exclusions &= ~PopupList.Option.FREE_RUN;
+			optionMask &= ~PopupList.Option.CREATE_MATCH;
+			optionMask &= ~PopupList.Option.FREE_RUN;
 			
 		}
 		
 		// populate list
-		NavMenu.Populate(exclusions);
+		NavMenu.Populate(optionMask);
 	}
 	
 	public void UpdateBackButton()
