@@ -96,9 +96,9 @@ public class PanelPopup : RGUIPanel
 		
 	}
 	
-	public virtual void Initialize(PopupData mData)
+	public virtual void Initialize(PopupData popupData)
 	{
-		_data = mData;
+		_data = popupData;
 		_active = true;
 		
 		// Redraw comes before Intro so the panel animates in already laid out for the new data.
@@ -264,38 +264,38 @@ public class PanelPopup : RGUIPanel
 		}
 	}
 	
-	protected virtual void initButton(RGUIButton b, PopupData.Button d)
+	protected virtual void initButton(RGUIButton button, PopupData.Button buttonData)
 	{
-		b.text = (d.Localized) ? UILoc.Localize(d.Text) : d.Text;
+		button.text = (buttonData.Localized) ? UILoc.Localize(buttonData.Text) : buttonData.Text;
 		
-		if(!string.IsNullOrEmpty(d.DefaultIcon))
+		if(!string.IsNullOrEmpty(buttonData.DefaultIcon))
 		{
-			b.Icon.gameObject.SetActive(true);
+			button.Icon.gameObject.SetActive(true);
 			
-			b.DefaultIconSprite = d.DefaultIcon;
-			b.PressedIconSprite = d.PressedIcon;
+			button.DefaultIconSprite = buttonData.DefaultIcon;
+			button.PressedIconSprite = buttonData.PressedIcon;
 			
-			b.Icon.spriteName = d.DefaultIcon;
+			button.Icon.spriteName = buttonData.DefaultIcon;
 			
-			UIAtlas.Sprite s = b.Icon.GetAtlasSprite();
+			UIAtlas.Sprite iconSprite = button.Icon.GetAtlasSprite();
 			
-			if(s != null)
+			if(iconSprite != null)
 			{
-				float iconWidth = s.outer.width;
+				float iconWidth = iconSprite.outer.width;
 				
-				b.iconPadding = new Vector4(PADDING2, 0.0f, PADDING2, 0.0f);
+				button.iconPadding = new Vector4(PADDING2, 0.0f, PADDING2, 0.0f);
 				// The left text padding clears the icon plus both paddings. Example: a 50-wide
 				// icon gives 50 + 64 + 40 = 154.
-				b.textPadding = new Vector4(iconWidth + PADDING2 + PADDING, GAP, PADDING2, GAP);
+				button.textPadding = new Vector4(iconWidth + PADDING2 + PADDING, GAP, PADDING2, GAP);
 			}
 		}
 		else
 		{
-			b.Icon.gameObject.SetActive(false);
-			b.textPadding = new Vector4(PADDING, GAP, PADDING, GAP);
+			button.Icon.gameObject.SetActive(false);
+			button.textPadding = new Vector4(PADDING, GAP, PADDING, GAP);
 		}
 		
-		b.Redraw(true);
+		button.Redraw(true);
 	}
 	
 	protected override void FitToScreen()
