@@ -993,7 +993,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void RequestPopup(PopupData data, PopupData.Button.Delegate action1, PopupData.Button.Delegate action2 = null, PopupData.Button.Delegate action3 = null)
     {
-        PopupData n = new PopupData(data.title, data.body, data.localized, data.icon, data.buttons, data.priority);
+        PopupData copy = new PopupData(data.title, data.body, data.localized, data.icon, data.buttons, data.priority);
         if (data.buttons != null)
         {
             int     buttonCount = data.buttons.Length;
@@ -1036,10 +1036,10 @@ public class UIManager : MonoBehaviour
                 }
             }
 
-            n.buttons = buttons;
+            copy.buttons = buttons;
         }
 
-        RequestPopup(n);
+        RequestPopup(copy);
     }
 
     #endregion
@@ -1488,18 +1488,18 @@ public class UIManager : MonoBehaviour
 	/// Navigation is skipped if the panel is already showing, but the focus is always applied. The
 	/// focus call runs at once, not after the NavRequest is handled.
 	/// </summary>
-	public void navRequest(PanelState p, TargetManager.ArrowType type)
+	public void navRequest(PanelState state, TargetManager.ArrowType type)
 	{
-		if (CurrentPanelState != p) {
-			MessageRouter.Instance.SendMessage(new NavRequest(new Welderix.Util.Message.Header(), p));
+		if (CurrentPanelState != state) {
+			MessageRouter.Instance.SendMessage(new NavRequest(new Welderix.Util.Message.Header(), state));
 		}
 		Instance.changeArrowFocus(type);
 	}
 
-	public void navRequest(PanelState p, PlayerPhysics.AttributeType type)
+	public void navRequest(PanelState state, PlayerPhysics.AttributeType type)
 	{
-		if (CurrentPanelState != p) {
-			MessageRouter.Instance.SendMessage(new NavRequest(new Welderix.Util.Message.Header(), p));
+		if (CurrentPanelState != state) {
+			MessageRouter.Instance.SendMessage(new NavRequest(new Welderix.Util.Message.Header(), state));
 		}
 		Instance.changeSkillFocus(type);
 	}
@@ -1715,8 +1715,8 @@ public class UIManager : MonoBehaviour
     // Class to allow navigation between panels outside of UIManager scope. 
     public sealed class NavRequest : Welderix.Util.Message
     {
-        public NavRequest(Welderix.Util.Message.Header h, PanelState v) : base(h) 
-        { Value = v; }
+        public NavRequest(Welderix.Util.Message.Header h, PanelState state) : base(h) 
+        { Value = state; }
         public PanelState Value { get; private set; }
 
         /// <summary>
