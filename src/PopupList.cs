@@ -155,9 +155,9 @@ public class PopupList : MonoBehaviour
 				option.width = cellWidth; // compute width from UIGrid...					
 				
 				// Add a nav callback:
-				UIEventListener l = UIEventListener.Get(option.gameObject);
+				UIEventListener listener = UIEventListener.Get(option.gameObject);
 				// Fires on both press and release; navRequest acts on the press only.
-				l.onPress = this.navRequest;
+				listener.onPress = this.navRequest;
 				
 				// Insert into the lookup:
 				_lookup.Add(option, _options[i]);
