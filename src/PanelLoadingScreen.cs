@@ -41,8 +41,8 @@ public class PanelLoadingScreen : RGUIPanel
 		{
 			// Range's int overload excludes the maximum, so this picks LoadingTip1 to
 			// LoadingTip15.
-			int r = UnityEngine.Random.Range(1, TIP_COUNT + 1);
-	 		Sublabel.text = UILoc.Localize("LoadingTip" + r);
+			int tipNumber = UnityEngine.Random.Range(1, TIP_COUNT + 1);
+	 		Sublabel.text = UILoc.Localize("LoadingTip" + tipNumber);
 	 		Sublabel.alpha = 1.0f;
 			Sublabel1.alpha = 0.0f;
 			Sublabel2.alpha = 0.0f;
