@@ -78,13 +78,13 @@ public class PopupListPanel : UIPanel
 	private void calc()
 	{
 		// Class members:
-		float pad = padding * 2;
-		float str = stroke * 2;
+		float doublePadding = padding * 2;
+		float doubleStroke = stroke * 2;
 		_inner = Vector2.one;
 		_outer = Vector2.one;
 		
 		// Calculate height:
-		float height = pad;
+		float height = doublePadding;
 		if(Grid != null)
 		{
 			// Repositioned first so ActiveCount reflects the current children.
@@ -103,7 +103,7 @@ public class PopupListPanel : UIPanel
 		
 		_outer.x = width;
 		_outer.y = height;
-		_inner.x = _outer.x - (str + spriteOffset);
-		_inner.y = _outer.y - (str + spriteOffset);
+		_inner.x = _outer.x - (doubleStroke + spriteOffset);
+		_inner.y = _outer.y - (doubleStroke + spriteOffset);
 	}
 }
