@@ -27,12 +27,12 @@ public class UIAudio : MonoBehaviour
 	/// <summary>
 	/// As in GlobalAudio, a duplicate or null groupID makes Add throw.
 	/// </summary>
-	void LoadDictionary(ref Dictionary<string,AudioGroup> dictionary, AudioGroup[] audioGroup) 
+	void LoadDictionary(ref Dictionary<string,AudioGroup> dictionary, AudioGroup[] audioGroups) 
 	{
 		dictionary = new Dictionary<string, AudioGroup>();
-		foreach (AudioGroup a in audioGroup) 
+		foreach (AudioGroup group in audioGroups) 
 		{
-			dictionary.Add(a.groupID, a);
+			dictionary.Add(group.groupID, group);
 		}
 	}
 }
