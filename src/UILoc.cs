@@ -55,7 +55,7 @@ public static class UILoc
         stringDictionary = new Dictionary<string, string>();
         try
         {
-            int i = 0;
+            int lineCount = 0;
             TextAsset txt  = (TextAsset)Resources.Load( "Localization/" + file, typeof(TextAsset) );
             System.IO.StringReader reader = new System.IO.StringReader( txt.text );
 			
@@ -71,10 +71,10 @@ public static class UILoc
                     if( data.Length > 1 && data[ 0 ].Length > 0 && data[ 1 ].Length > 0)
                     { stringDictionary.Add( data[ 0 ], data[ 1 ] ); } 
                 } 
-                ++i;
+                ++lineCount;
             }
 			
-            log( file + " Loaded OK. Read " + string.Format( "{0:n0}", i ) + " lines, " + string.Format( "{0:n0}", stringDictionary.Values.Count ) + " entries found." );
+            log( file + " Loaded OK. Read " + string.Format( "{0:n0}", lineCount ) + " lines, " + string.Format( "{0:n0}", stringDictionary.Values.Count ) + " entries found." );
 			
             if( _usingSystemFont ) { log( "USING SYSTEM FONT" ); }
         }
