@@ -169,7 +169,7 @@ public class RGUIButton : MonoBehaviour
 				if(AutoSize && enabled) StartCoroutine("multiPassRedraw");
 			}
 		}
-		get{ return ButtonText != null ? ButtonText : null; }
+		get{ return ButtonText; }
 	}	
 	public Vector2 textSize {
 		get{
@@ -511,7 +511,7 @@ public class RGUIButton : MonoBehaviour
 			Label.lineWidth = AutoSize ? 0 : (int)Mathf.Max(ButtonWidth - (ButtonTextPadding.x + ButtonTextPadding.z),1);
 			Label.pivot = ButtonTextPivot;
 			// Position lable:
-			Vector3 pos = (Vector3)AlignedPosition(ButtonWidth,ButtonHeight,Label.pivot,ButtonTextPadding);
+			Vector3 pos = AlignedPosition(ButtonWidth,ButtonHeight,Label.pivot,ButtonTextPadding);
 			// z of -1 draws the label in front of the base sprite.
 			pos.z = -1;
 			Label.transform.localPosition = pos;			
@@ -520,7 +520,7 @@ public class RGUIButton : MonoBehaviour
 		if(Icon != null)
 		{
 			Icon.pivot = ButtonIconPivot;
-			Icon.transform.localPosition = (Vector3)AlignedPosition(ButtonWidth,ButtonHeight,Icon.pivot,ButtonIconPadding);
+			Icon.transform.localPosition = AlignedPosition(ButtonWidth,ButtonHeight,Icon.pivot,ButtonIconPadding);
 		}
 	}
 	
