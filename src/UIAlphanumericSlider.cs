@@ -46,7 +46,7 @@ public class UIAlphanumericSlider : MonoBehaviour
             // handle short of either end.
             if (value == 0) step = 0.0f;
             else if (value == _sections.Count-1) step = 1.0f;
-            else step = (float)value / (float)Mathf.Max((_sections.Count - 1), 1);
+            else step = (float)value / Mathf.Max((_sections.Count - 1), 1);
             
             // SetSilent moves the handle without raising change events, so setting focus from code
             // does not loop back into the list as a user drag.
