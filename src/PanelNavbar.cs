@@ -19,11 +19,11 @@ public class PanelNavbar : RGUIPanel
 	private const float KATNISS_OFFSET_X = 412.0f;
 
 	/* Public Vars */
-	public PopupList NavMenu;
 	/// <summary>
 	/// Shown only on the front end and only when the current layout has the Navbar template; hidden
 	/// in every other UI state.
 	/// </summary>
+	public PopupList NavMenu;
 	public InboxList InboxMenu;
 	public RGUIButton BackButton;
 

@@ -6,11 +6,11 @@ public class PopupListPanel : UIPanel
 	////////////////////////////////////////////////////////////////////////////
 	// Properties:
 	
-	public float width = 720;
 	/// <summary>
 	/// Panel width defaults to 720; PopupList overwrites it with the screen-relative width minus
 	/// PADDING_X before drawing.
 	/// </summary>
+	public float width = 720;
 	public float cellHeight = 128;
 	public float cellWidth
 	{
