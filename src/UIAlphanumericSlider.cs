@@ -156,16 +156,16 @@ public class UIAlphanumericSlider : MonoBehaviour
     private void drawSections()
     {
         // get size for each section
-        float itemWidth = _height / _sections.Count;
-        Grid.cellHeight = itemWidth;
+        float itemSize = _height / _sections.Count;
+        Grid.cellHeight = itemSize;
 
         for (int i = 0, count = _sections.Count; i < count; i++)
         {
-            GameObject obj = NGUITools.AddChild(Grid.gameObject, ItemPrefab.gameObject);
-            UILabel label = obj.GetComponent<UILabel>();
+            GameObject item = NGUITools.AddChild(Grid.gameObject, ItemPrefab.gameObject);
+            UILabel label = item.GetComponent<UILabel>();
 
             label.text = _sections[i];
-            label.transform.localScale = new Vector3(itemWidth, itemWidth, 1);
+            label.transform.localScale = new Vector3(itemSize, itemSize, 1);
 
             _items.Add(label);
         }
