@@ -352,7 +352,7 @@ public class PanelLeaderboard : RGUIPanel
 
 			// The district pool has 12 rows and the default pool has 20, so each threshold is 40%
 			// of its own pool's height.
-			_dragThreshold = 12 * _grid.cellHeight * 0.40f;
+			_dragThreshold = DISTRICT_COUNT * _grid.cellHeight * 0.40f;
 		}
 		else
 		{
@@ -368,7 +368,7 @@ public class PanelLeaderboard : RGUIPanel
 			for( int i = 0, ii = _defaultList.Count; i < ii; i++ )
 				_displayList.Add( _defaultList[i] );
 			
-			_dragThreshold = 20 * _grid.cellHeight * 0.40f;
+			_dragThreshold = DISPLAY_COUNT * _grid.cellHeight * 0.40f;
 		}
 
 		if(_mode == Leaderboard.Mode.FRIENDS)
