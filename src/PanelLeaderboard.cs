@@ -436,22 +436,22 @@ public class PanelLeaderboard : RGUIPanel
 		if( !_defaultPopulated && _mode != Leaderboard.Mode.DISTRICT ) populateDefaultList();
 		if( !_districtPopulated && _mode == Leaderboard.Mode.DISTRICT ) populateDistrictList();
 
-		int ds = _displayList.Count, ss = _srcList.Count;
+		int displayCount = _displayList.Count, sourceCount = _srcList.Count;
 		// Clamps the start index so the last page fills the clip area. With 30 entries and 15
 		// visible, the index is capped at 15; with fewer entries than visible rows, it is 0.
-		if(_currentIndex + _visibleCount > ss)
+		if(_currentIndex + _visibleCount > sourceCount)
 		{
-			_currentIndex = Mathf.Max(ss - _visibleCount, 0);
+			_currentIndex = Mathf.Max(sourceCount - _visibleCount, 0);
 		}
 		
 		// The whole pool fits inside the source from this index, so every row gets data. Otherwise
 		// the rows past the end of the source are hidden.
-		if(_currentIndex + ds <= ss)
+		if(_currentIndex + displayCount <= sourceCount)
 		{
 			switch(delta)
 			{
 			case move.DOWN:
-				for(int i = 0; i < ds; ++i)
+				for(int i = 0; i < displayCount; ++i)
 				{
 					shiftDisplayItem(i, _currentIndex);
 				}
@@ -460,7 +460,7 @@ public class PanelLeaderboard : RGUIPanel
 			case move.UP:
 				// Going up, rows are rebound from last to first, the reverse of the order used
 				// when going down.
-				for(int i = ds - 1; i >= 0; --i)
+				for(int i = displayCount - 1; i >= 0; --i)
 				{
 					shiftDisplayItem(i, _currentIndex);
 				}
@@ -468,7 +468,7 @@ public class PanelLeaderboard : RGUIPanel
 				
 			case move.NONE:
 			default:
-				for(int i = 0; i < ds; ++i)
+				for(int i = 0; i < displayCount; ++i)
 				{
 					_displayList[i].Show();
 					shiftDisplayItem(i, _currentIndex);
@@ -480,9 +480,9 @@ public class PanelLeaderboard : RGUIPanel
 		}
 		else
 		{
-			for(int i = 0; i < ds; ++i)
+			for(int i = 0; i < displayCount; ++i)
 			{
-				if(i < ss)
+				if(i < sourceCount)
 				{
 					_displayList[i].Show();
 					shiftDisplayItem(i, _currentIndex);
@@ -523,12 +523,12 @@ public class PanelLeaderboard : RGUIPanel
 		for(int i = 0; i < DISPLAY_COUNT; ++i)
 		{
 			GameObject go;
-			LeaderboardItem d;
+			LeaderboardItem item;
 			
 			go = NGUITools.AddChild(DefaultGrid.gameObject, DefaultItemPrefab.gameObject);
-			d = go.GetComponent< LeaderboardItem >();
-			d.width = _cellWidth;
-			_defaultList.Add(d);
+			item = go.GetComponent< LeaderboardItem >();
+			item.width = _cellWidth;
+			_defaultList.Add(item);
 		}
 		
 		DefaultGrid.Reposition();
@@ -541,12 +541,12 @@ public class PanelLeaderboard : RGUIPanel
 		for(int i = 0; i < DISTRICT_COUNT; ++i)
 		{
 			GameObject go;
-			DistrictLeaderboardItem d;
+			DistrictLeaderboardItem item;
 			
 			go = NGUITools.AddChild(DistrictGrid.gameObject, DistrictItemPrefab.gameObject);
-			d = go.GetComponent< DistrictLeaderboardItem >();
-			d.width = _cellWidth;
-			_districtList.Add(d);
+			item = go.GetComponent< DistrictLeaderboardItem >();
+			item.width = _cellWidth;
+			_districtList.Add(item);
 		}
 		
 		DistrictGrid.Reposition();
