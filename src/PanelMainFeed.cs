@@ -255,16 +255,14 @@ public class PanelMainFeed : RGUIPanel
 	/// </summary>
 	private void addItems(int n)
 	{
-		for(int n2 = 0; n2 < n; ++n2)
+		for(int i = 0; i < n; ++i)
 		{
 			GameObject go = NGUITools.AddChild(DragPanel.gameObject, ItemPrefab.gameObject);
-			MainFeedItem mf = go.GetComponent<MainFeedItem>();
-			mf.width = _inner;
-			UIEventListener ic = UIEventListener.Get(mf.Base.gameObject);
-			ic.onClick = OnClickAsyncGame;
-			UIEventListener idc = UIEventListener.Get(mf.Kill.gameObject);
-			idc.onClick = OnDeleteAsyncGame;
-			_items.Add(mf);
+			MainFeedItem item = go.GetComponent<MainFeedItem>();
+			item.width = _inner;
+			UIEventListener.Get(item.Base.gameObject).onClick = OnClickAsyncGame;
+			UIEventListener.Get(item.Kill.gameObject).onClick = OnDeleteAsyncGame;
+			_items.Add(item);
 			
 		}
 	}
