@@ -81,11 +81,11 @@ public class PanelRoundSummary : RGUIPanel {
         TweenPosition twnScores = TweenPosition.Begin(MainContent, 0.5f, Vector3.zero);
         twnScores.method = UITweener.Method.EaseOut;
         AudioManager.Instance.PlayAudio(AudioManager.SourceType.USERINTERFACETRANSITION, "mplose", false, 1f);
-        yield return new WaitForSeconds(1f);
+        yield return new WaitForSeconds(LONG_DELAY);
         ScoreManager.BonusType bonusType = ScoreManager.BonusType.DistanceBonus;
         if (ScoreManager.IsActiveBonus(bonusType)) {
             DistanceScore.bonus = ScoreManager.GetActiveBonus(bonusType);
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(SHORT_DELAY);
             DistanceScore.Base.Label.color = Palette.RG2;
             float scoref = ScoreManager.AppliedDistanceScore;
             // Step is 5% of the target. Targets under 20 give 0, which the Max lifts to 1.
@@ -98,11 +98,11 @@ public class PanelRoundSummary : RGUIPanel {
             AudioManager.Instance.StopAudio(AudioManager.SourceType.USERINTERFACE);
         }
 
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(SHORT_DELAY);
         bonusType = ScoreManager.BonusType.SparkBonus;
         if (ScoreManager.IsActiveBonus(bonusType)) {
             SparkScore.bonus = ScoreManager.GetActiveBonus(bonusType);
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(SHORT_DELAY);
             SparkScore.Base.Label.color = Palette.RG2;
             // The spark row counts to the applied bonus plus the base spark score, since
             // initializeScores already set it to the base value.
@@ -116,7 +116,7 @@ public class PanelRoundSummary : RGUIPanel {
             AudioManager.Instance.StopAudio(AudioManager.SourceType.USERINTERFACE);
         }
 
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(SHORT_DELAY);
         // The total tallies up from zero, where initializeScores set it.
         float scoref_1 = _finalScore;
         int step_1 = Mathf.Max(1, (int)(scoref_1 * 0.05f));
