@@ -87,9 +87,9 @@ public class PanelRoundSummary : RGUIPanel {
             DistanceScore.bonus = ScoreManager.GetActiveBonus(bonusType);
             yield return new WaitForSeconds(SHORT_DELAY);
             DistanceScore.Base.Label.color = Palette.RG2;
-            float scoref = ScoreManager.AppliedDistanceScore;
+            float target = ScoreManager.AppliedDistanceScore;
             // Step is 5% of the target. Targets under 20 give 0, which the Max lifts to 1.
-            int step = Mathf.Max(1, (int)(scoref * 0.05f));
+            int step = Mathf.Max(1, (int)(target * 0.05f));
             while (DistanceScore.score != ScoreManager.AppliedDistanceScore) {
                 DistanceScore.score = Mathf.Min(DistanceScore.score + step, ScoreManager.AppliedDistanceScore);
                 AudioManager.Instance.PlayAudio(AudioManager.SourceType.USERINTERFACE, "scoretally", true, 1f);
@@ -106,8 +106,8 @@ public class PanelRoundSummary : RGUIPanel {
             SparkScore.Base.Label.color = Palette.RG2;
             // The spark row counts to the applied bonus plus the base spark score, since
             // initializeScores already set it to the base value.
-            float scoref = (float)ScoreManager.AppliedSparkScore + (float)ScoreManager.SparkScore;
-            int step = Mathf.Max(1, (int)(scoref * 0.05f));
+            float target = (float)ScoreManager.AppliedSparkScore + (float)ScoreManager.SparkScore;
+            int step = Mathf.Max(1, (int)(target * 0.05f));
             while (SparkScore.score != (ScoreManager.AppliedSparkScore + ScoreManager.SparkScore)) {
                 SparkScore.score = Mathf.Min(SparkScore.score + step, ScoreManager.AppliedSparkScore + ScoreManager.SparkScore);
                 AudioManager.Instance.PlayAudio(AudioManager.SourceType.USERINTERFACE, "scoretally", true, 1f);
@@ -118,10 +118,10 @@ public class PanelRoundSummary : RGUIPanel {
 
         yield return new WaitForSeconds(SHORT_DELAY);
         // The total tallies up from zero, where initializeScores set it.
-        float scoref_1 = _finalScore;
-        int step_1 = Mathf.Max(1, (int)(scoref_1 * 0.05f));
+        float totalTarget = _finalScore;
+        int totalStep = Mathf.Max(1, (int)(totalTarget * 0.05f));
         while (_displayScore != _finalScore) {
-            _displayScore = Mathf.Min(_displayScore + step_1, _finalScore);
+            _displayScore = Mathf.Min(_displayScore + totalStep, _finalScore);
             TotalScore.text = string.Format("{0:n0}", _displayScore);
             AudioManager.Instance.PlayAudio(AudioManager.SourceType.USERINTERFACE, "scoretally", true, 1f);
             yield return 0;
