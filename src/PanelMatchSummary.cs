@@ -335,9 +335,9 @@ public class PanelMatchSummary : RGUIPanel
 		}
 		else
 		{
-			int d = GameManager.SaveData.GetDistrict();
+			int district = GameManager.SaveData.GetDistrict();
 			// Path uses a two-digit district, e.g. district 3 loads "district03_L".
-			string districtTexturePath = "Prefabs/UI/Textures/district" + d.ToString("d2") + "_L";
+			string districtTexturePath = "Prefabs/UI/Textures/district" + district.ToString("d2") + "_L";
 			DistrictLogo.mainTexture = (Texture)Resources.Load(districtTexturePath, typeof(Texture));
 			DistrictLogo.alpha = 1.0f;
 			ResultTrophy.Icon.alpha = 0.0f;

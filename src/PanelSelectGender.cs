@@ -44,8 +44,8 @@ public class PanelSelectGender : RGUIPanel {
     public override void Intro(bool instant) {
         Background.Intro(false);
         base.Intro(false);
-        int d = GameManager.SaveData.GetDistrict();
-        string districtName = "district" + d.ToString("d2");
+        int district = GameManager.SaveData.GetDistrict();
+        string districtName = "district" + district.ToString("d2");
         string path = LOGO_PATH + districtName + "_XL";
         // Resources.Load returns null when nothing is at that path.
         DistrictLogo.mainTexture = (Texture)Resources.Load(path, typeof(Texture));
