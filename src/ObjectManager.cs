@@ -290,10 +290,10 @@ public class ObjectManager : MonoBehaviour
 		if(null != friendsScores)
 		{
 			int ind;
-			// The loop stops after GAMEPLAY_CHANGE_SHOOTING (10) friends with positive distance or
+			// The loop stops after 10 friends with positive distance or
 			// when the list is empty. Every pick is removed from friendsScores, so no friend is
 			// added twice, and the shared Leaderboard list is emptied of the picked entries.
-			for(int i = 0; i < GAMEPLAY_CHANGE_SHOOTING && friendsScores.Count > 0 ; )
+			for(int i = 0; i < 10 && friendsScores.Count > 0 ; )
 			{
 				ind = UnityEngine.Random.Range(0, friendsScores.Count);
 				if (friendsScores[ind].distance > 0)
@@ -452,11 +452,11 @@ public class ObjectManager : MonoBehaviour
 		InitializeObjects(prefabRoot + "JumpSlideHazards/", objectData.ContainsKey("HAZARD_JUMP_SLIDE")	  ? objectData["HAZARD_JUMP_SLIDE"] as List<object> : null, NUM_DISTRICTS, ref hazardJumpSlideObjs, parent);
 		InitializeObjects(prefabRoot + "NoJumpHazards/",    objectData.ContainsKey("HAZARD_NO_JUMP")		  ? objectData["HAZARD_NO_JUMP"]    as List<object> : null, NUM_DISTRICTS, ref hazardNoJumpObjs,	  parent);
 		InitializeObjects(prefabRoot + "SlideHazards/",     objectData.ContainsKey("HAZARD_SLIDE")		  ? objectData["HAZARD_SLIDE"]	    as List<object> : null, NUM_DISTRICTS, ref hazardSlideObjs,		  parent);
-		InitializeObjects(prefabRoot + "LaneHazards/",      objectData.ContainsKey("HAZARD_LANE")		  ? objectData["HAZARD_LANE"]       as List<object> : null, NUM_DISTRICTS-1, ref hazardLaneObjs,	  parent);
+		InitializeObjects(prefabRoot + "LaneHazards/",      objectData.ContainsKey("HAZARD_LANE")		  ? objectData["HAZARD_LANE"]       as List<object> : null, 2, ref hazardLaneObjs,	  parent);
 		InitializeObjects(prefabRoot + "Breakables/",		objectData.ContainsKey("BREAKABLE")			  ? objectData["BREAKABLE"]	        as List<object> : null, NUM_DISTRICTS, ref breakableObjs,		  parent);
-		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGET")			  ? objectData["TARGET"]		    as List<object> : null, NUM_DISTRICTS+2, ref targetObjs,		  parent);
-		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGETSTAND")		  ? objectData["TARGETSTAND"]		as List<object> : null, NUM_DISTRICTS-2, ref targetStandObjs,	  parent);
-		InitializeObjects(prefabRoot + "Collectibles/",		objectData.ContainsKey("COLLECTIBLE")		  ? objectData["COLLECTIBLE"]       as List<object> : null, NUM_DISTRICTS+9, ref collectibleObjs,    parent);
+		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGET")			  ? objectData["TARGET"]		    as List<object> : null, 5, ref targetObjs,		  parent);
+		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGETSTAND")		  ? objectData["TARGETSTAND"]		as List<object> : null, 1, ref targetStandObjs,	  parent);
+		InitializeObjects(prefabRoot + "Collectibles/",		objectData.ContainsKey("COLLECTIBLE")		  ? objectData["COLLECTIBLE"]       as List<object> : null, 12, ref collectibleObjs,    parent);
 		InitializeObjects(prefabRoot + "DistanceMarkers/",	objectData.ContainsKey("DISTANCEMARKER")	  ? objectData["DISTANCEMARKER"]    as List<object> : null, 1, ref distanceMarkerObjs, parent);
 		InitializeObjects(prefabRoot + "Powerups/",			objectData.ContainsKey("POWERUP")			  ? objectData["POWERUP"]		    as List<object> : null, ref powerupObjs,		  parent);
 
@@ -1518,7 +1518,7 @@ public class ObjectManager : MonoBehaviour
 		{
 			case Collectible.CollectibleType.SPARK_BRONZE:
 				// Collectible variations index the shared row in the order bronze, silver, gold,
-				// then the nine materials, which matches the NUM_DISTRICTS+9 = 12 variations
+				// then the nine materials, which matches the 12 variations
 				// allocated at load time.
 				objs = collectibleObjs[NUM_DISTRICTS, 0].ToArray();
 				break;
@@ -1550,9 +1550,7 @@ public class ObjectManager : MonoBehaviour
 				objs = collectibleObjs[NUM_DISTRICTS, 9].ToArray();
 				break;
 			case Collectible.CollectibleType.MATERIAL_RUE:
-				// GAMEPLAY_CHANGE_SHOOTING is 10 here, so this is variation index 10 of the shared
-				// row.
-				objs = collectibleObjs[NUM_DISTRICTS, GAMEPLAY_CHANGE_SHOOTING].ToArray();
+				objs = collectibleObjs[NUM_DISTRICTS, 10].ToArray();
 				break;
 			case Collectible.CollectibleType.MATERIAL_KATNISS:
 				objs = collectibleObjs[NUM_DISTRICTS, 11].ToArray();
