@@ -104,8 +104,8 @@ public class ObjectManager : MonoBehaviour
 	private		int									currentLane = INITIAL_LANE;
 	private		int									currentArea = INITIAL_AREA;
 	private		int									segmentCount = 0;
-	private		int									branchLeftLane = 0;	// left area
-	private		int									branchRightLane = 0;	// right area
+	private		int									branchLeftArea = 0;	// left area
+	private		int									branchRightArea = 0;	// right area
 	private		int									branchL = 0;
 	private		int									branchR = 0;
 
@@ -655,7 +655,7 @@ public class ObjectManager : MonoBehaviour
 			// lane picks a side at random and is forced onto that lane.
 			if( currentLane == 0 )
 			{
-				currentArea = branchLeftLane;
+				currentArea = branchLeftArea;
 			}
 			else if( currentLane == 1 )
 			{
@@ -663,18 +663,18 @@ public class ObjectManager : MonoBehaviour
 
 				if( dir == -1 )
 				{
-					currentArea = branchLeftLane;
+					currentArea = branchLeftArea;
 				}
 				else
 				{
-					currentArea = branchRightLane;
+					currentArea = branchRightArea;
 				}
 
 				AttemptMove(dir, true);
 			}
 			else
 			{
-				currentArea = branchRightLane;
+				currentArea = branchRightArea;
 			}
 
 			changeSkybox();
@@ -1067,8 +1067,8 @@ public class ObjectManager : MonoBehaviour
 		// safety Check 1: If a spawn is attempted on the same active segment, just despawn
 		visibleSegments[0].Despawn();
 
-		// Set up a termination flag to kill the next queue if any mutation glitch is to occur
-		bool bGlitchTerminator = segmentsReversed[0];
+		// Remember whether the leaving segment was reversed, so the lane can be mirrored after the shift
+		bool bWasReversed = segmentsReversed[0];
 		bool bCleanEndingFlag = true;
 
 		// Look ahead at best segment choice chosen in such directions
@@ -1099,7 +1099,7 @@ public class ObjectManager : MonoBehaviour
 			}
 
 			// Run a check if the player's lane needs a direction change
-			if (bGlitchTerminator != segmentsReversed[0])
+			if (bWasReversed != segmentsReversed[0])
 			{
 				// The mirrored segment swaps left and right indices; the middle lane is
 				// unaffected.
@@ -1176,19 +1176,19 @@ public class ObjectManager : MonoBehaviour
 			return;
 		}
 
-		float ctr = 0f;
+		float lengthAhead = 0f;
 		for (int i = 0; i < segmentIndex; i++)
 		{
 			if (visibleSegments[i] != null)
 			{
-				ctr += visibleSegments[i].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
+				lengthAhead += visibleSegments[i].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
 			}
 		}
 
 		// The track restarts from the player's current distance plus the lengths of all segments
 		// ahead of this one, which resyncs it after branches or buffers. It measures along the
 		// middle lane.
-		distanceSplineTrack = _player.UnitDistance + ctr;
+		distanceSplineTrack = _player.UnitDistance + lengthAhead;
 		float prevSplineTrack = distanceSplineTrack;
 		distanceSplineTrack += visibleSegments[segmentIndex].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
 
@@ -1293,31 +1293,31 @@ public class ObjectManager : MonoBehaviour
 
 	void pickDistrict()
 	{
-		// Each area branches to the other two. branchLeftLane and branchRightLane are area
+		// Each area branches to the other two. branchLeftArea and branchRightArea are area
 		// indices, while branchL and branchR are the district numbers shown in the HUD.
 		switch (currentArea)
 		{
 			case 1:
-				branchLeftLane = 2;
-				branchRightLane = 3;
+				branchLeftArea = 2;
+				branchRightArea = 3;
 				branchL = 5;
 				branchR = 12;
 				break;
 			case 2:
-				branchLeftLane = 1;
-				branchRightLane = 3;
+				branchLeftArea = 1;
+				branchRightArea = 3;
 				branchL = 4;
 				branchR = 12;
 				break;
 			case 3:
-				branchLeftLane = 1;
-				branchRightLane = 2;
+				branchLeftArea = 1;
+				branchRightArea = 2;
 				branchL = 4;
 				branchR = 5;
 				break;
 			default:
-				branchLeftLane = 0;
-				branchRightLane = 0;
+				branchLeftArea = 0;
+				branchRightArea = 0;
 				branchL = 0;
 				branchR = 0;
 				break;
@@ -1579,12 +1579,12 @@ public class ObjectManager : MonoBehaviour
 
 
 
-		int rnd1 = RoboRandom.Range(0, 3);
-		// rnd2 is drawn across the sum of the three percents, so they act as relative weights and
+		int rarePick = RoboRandom.Range(0, 3);
+		// rarityRoll is drawn across the sum of the three percents, so they act as relative weights and
 		// need not add to 100. Common and uncommon materials depend on currentArea; rare ones are
-		// picked uniformly by rnd1.
-		float rnd2 = RoboRandom.Range(0.0f, (LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT + LiveTuning.LT_SPAWN_RARE_PERCENT));
-		if (rnd2 < LiveTuning.LT_SPAWN_COMMON_PERCENT)
+		// picked uniformly by rarePick.
+		float rarityRoll = RoboRandom.Range(0.0f, (LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT + LiveTuning.LT_SPAWN_RARE_PERCENT));
+		if (rarityRoll < LiveTuning.LT_SPAWN_COMMON_PERCENT)
 		{
 			switch (currentArea)
 			{
@@ -1600,7 +1600,7 @@ public class ObjectManager : MonoBehaviour
 
 			}
 		}
-		else if (rnd2 < LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT)
+		else if (rarityRoll < LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT)
 		{
 			switch (currentArea)
 			{
@@ -1617,7 +1617,7 @@ public class ObjectManager : MonoBehaviour
 		}
 		else
 		{
-			switch (rnd1)
+			switch (rarePick)
 			{
 				case 0:
 					spawnType = Collectible.CollectibleType.MATERIAL_RUE;
