@@ -804,7 +804,7 @@ public class PlayerPhysics : MonoBehaviour
 	public bool ActivateHazard(Hazard.HazardType hazard, bool exit = false)
 	{
 		bool fail = true;
-		int dir = 0;
+		int bailType = 0;
 
 		// A hazard hit while paused is ignored and reported as not cleared, so no fail can start
 		// behind the pause menu.
@@ -820,8 +820,8 @@ public class PlayerPhysics : MonoBehaviour
 					fail = false;
 					MessageRouter.Instance.SendMessage(new PlayerActionMessage(new Message.Header(), ActionType.JUMP_OVER, 1f));
 				}
-				// dir picks which bail animation StartBail plays for this hazard.
-				dir = 0;
+				// bailType picks which bail animation StartBail plays for this hazard.
+				bailType = 0;
 				break;
 			case Hazard.HazardType.JUMP_SLIDE:
 				if ((_FSM.Current.State == States.PhysicsState_Ground) && IsPhysicsStateFlagSet(PhysicsStateFlags.Sliding)) {
@@ -831,39 +831,39 @@ public class PlayerPhysics : MonoBehaviour
 					fail = false;
 					MessageRouter.Instance.SendMessage(new PlayerActionMessage(new Message.Header(), ActionType.JUMP_OVER, 1f));
 				}
-				dir = 1;
+				bailType = 1;
 				break;
 			case Hazard.HazardType.SLIDE:
 				if ((_FSM.Current.State == States.PhysicsState_Ground) && IsPhysicsStateFlagSet(PhysicsStateFlags.Sliding)) {
 					fail = false;
 					MessageRouter.Instance.SendMessage(new PlayerActionMessage(new Message.Header(), ActionType.SLIDE_UNDER, 1f));
 				}
-				dir = 1;
+				bailType = 1;
 				break;
 			case Hazard.HazardType.GAP:
 				if (_FSM.Current.State == States.PhysicsState_Air) {
 					fail = false;
 					SetPhysicsStateFlag(PhysicsStateFlags.Gap, !exit);
 				}
-				dir = 2;
+				bailType = 2;
 				break;
 			case Hazard.HazardType.NO_JUMP:
 				if (_FSM.Current.State != States.PhysicsState_Air) {
 					fail = false;
 					MessageRouter.Instance.SendMessage(new PlayerActionMessage(new Message.Header(), ActionType.NO_JUMP, 1f));
 				}
-				dir = 1;
+				bailType = 1;
 				break;
 			case Hazard.HazardType.LANE:
-				dir = 1;
+				bailType = 1;
 				break;
 			}
 		} else {
 			if(hazard == Hazard.HazardType.LANE){
 				// Tries a random side first and falls back to the other side if that lane switch
 				// is refused.
-				int d = UnityEngine.Random.Range(0,2);
-				if(d < 1){
+				int side = UnityEngine.Random.Range(0,2);
+				if(side < 1){
 					if(!Move(-1)){
 						Move(1);
 					}
@@ -883,8 +883,8 @@ public class PlayerPhysics : MonoBehaviour
 			if (IsBonusFlagSet(BonusFlags.Shield)) {
 				ActivateBonus(BonusFlags.Shield, false);
 				if(hazard == Hazard.HazardType.LANE){
-					int d = UnityEngine.Random.Range(0,2);
-					if(d < 1){
+					int side = UnityEngine.Random.Range(0,2);
+					if(side < 1){
 						if(!Move(-1)){
 							Move(1);
 						}
@@ -897,7 +897,7 @@ public class PlayerPhysics : MonoBehaviour
 					Jump();
 				}
 			} else if ((_FSM.Current.State != States.PhysicsState_Bail) && !ContinueRunDelay) {
-				StartBail(dir);
+				StartBail(bailType);
 				activateChaserDeath(true);
 			}
 			return false;
@@ -1427,11 +1427,11 @@ public class PlayerPhysics : MonoBehaviour
 	public void CalculateJumpTrajectoryParameters(float requiredApexHeight, float heightAboveOrBelowDest
 		, out float jumpSpeed, out float apexHeight, out float timeToReachApex, out float timeToReachDest, bool forObstacles = false)
 	{
-		RaycastHit rcH;
+		RaycastHit groundHit;
 		float jumpInclineIncrease = 0f;
 		// A ground normal that tilts toward -z counts as an incline and raises the jump.
-		if(!forObstacles && Physics.Raycast(position, Vector3.up * -1.0f, out rcH, 50f, COLLISION_MASK | (1 << LAYER_TRIGGER_OBSTACLE))){
-			if(rcH.normal.z < -0.1){
+		if(!forObstacles && Physics.Raycast(position, Vector3.up * -1.0f, out groundHit, 50f, COLLISION_MASK | (1 << LAYER_TRIGGER_OBSTACLE))){
+			if(groundHit.normal.z < -0.1){
 				jumpInclineIncrease = JUMP_HEIGHT_INCLINE_INCREASE;
 			}
 		}
@@ -2097,17 +2097,17 @@ public class PlayerPhysics : MonoBehaviour
 		
 		public override void Execute() {
 			Owner.TrackSpline(Owner._deltaTime);
-			bool _up = false;
+			bool rising = false;
 			// Rising and falling use different gravity for a snappy arc; falling gets stronger
 			// with speed.
 			if(Owner.velocity.y > 0f){
-				_up = true;
+				rising = true;
 			}
 			Vector3 gravity;
 			if (Owner.IsPhysicsStateFlagSet(PhysicsStateFlags.Sliding)){
 				gravity = new Vector3(0, GRAVITY_AIR_SLIDE, 0);
 			}else{
-				if(_up){
+				if(rising){
 					gravity = new Vector3(0, GRAVITY_AIR_UP, 0);
 				}else{
 					gravity = new Vector3(0, GRAVITY_AIR_DOWN + Owner.SpeedFactor * -47f, 0);
