@@ -1978,7 +1978,7 @@ public class PlayerPhysics : MonoBehaviour
 			for (int i = 0; i < hits.Length; ++i) {
 				_TriggeredObject objHit = hits[i].collider.gameObject.GetComponent<_TriggeredObject>();
 
-				if ((bool)objHit) {
+				if (objHit) {
 					if(objHit.GetComponent<AnimObject>() != null){
 						objHit.GetComponent<AnimObject>().SetAnimSpeedFactor(Owner.SpeedFactor);
 					}
@@ -2165,7 +2165,7 @@ public class PlayerPhysics : MonoBehaviour
 			
 			for (int i = 0; i < hits.Length; ++i) {
 				_TriggeredObject objHit = hits[i].collider.gameObject.GetComponent<_TriggeredObject>();
-				if ((bool)objHit) {
+				if (objHit) {
 					if(objHit.GetComponent<AnimObject>() != null){
 						objHit.GetComponent<AnimObject>().SetAnimSpeedFactor(Owner.SpeedFactor);
 					}
