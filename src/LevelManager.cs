@@ -97,7 +97,7 @@ public class LevelManager : MonoBehaviour
         AudioManager.Instance.LoadLevelAudio();
     }
 
-    private bool ChangeState(LevelState s)
+    private bool ChangeState(LevelState newState)
     {
         // Leaving PAUSED restores the time scale and resumes audio before the new state is
         // handled, so any state that follows a pause runs at normal speed.
@@ -112,7 +112,7 @@ public class LevelManager : MonoBehaviour
                 break;
         }
 
-        switch (s)
+        switch (newState)
         {
             case LevelState.GAME:
                 // GAME can only be reached after INITIAL has been left; only the PREGAME-to-GAME
@@ -140,8 +140,8 @@ public class LevelManager : MonoBehaviour
         }
         
         // Ready Player One
-        MessageRouter.Instance.SendMessage(new StateChangeMessage(s, _state));
-        _state = s;
+        MessageRouter.Instance.SendMessage(new StateChangeMessage(newState, _state));
+        _state = newState;
 
         return true;
     }
@@ -153,15 +153,15 @@ public class LevelManager : MonoBehaviour
             PlayerController.Instance.playerPhysics.InitializeSession();
     }
 
-    public bool AttemptStateChange(LevelState s)
+    public bool AttemptStateChange(LevelState newState)
     {
         bool res = true;
 
         // Asking for the current state does nothing and counts as success, so a repeated pause
         // request cannot stack.
-        if (_state != s)
+        if (_state != newState)
         {
-            res = ChangeState(s);
+            res = ChangeState(newState);
         }
 
         return res;
