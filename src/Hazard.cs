@@ -68,8 +68,8 @@ public class Hazard : _TriggeredObject
         // The collider is disabled before the player is told, so one pass counts as a single hit.
         collider.enabled = false;
 		// --- activate the hazard on the player
-		bool hideDelay = player.ActivateHazard(type, false);
-		if (hideDelay)
+		bool cleared = player.ActivateHazard(type, false);
+		if (cleared)
 		{
 			if (type == HazardType.SLIDE)
 			{
