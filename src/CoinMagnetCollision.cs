@@ -11,12 +11,12 @@ public class CoinMagnetCollision : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        Collectible obj = other.GetComponent<Collectible>();
+        Collectible collectible = other.GetComponent<Collectible>();
         // Only colliders that are themselves triggers and carry a Collectible get activated.
-        if (obj != null && other.isTrigger)
+        if (collectible != null && other.isTrigger)
         {
             // The PlayerPhysics component is expected on the parent of this collider.
-            obj.ActivateObject(transform.parent.GetComponent<PlayerPhysics>());
+            collectible.ActivateObject(transform.parent.GetComponent<PlayerPhysics>());
         }
     }
 }
