@@ -15,9 +15,9 @@ public class DistanceMarker : LevelObject
         get { return _instance; }
     }
 
-    public void setDistance(int dis)
+    public void setDistance(int distance)
     {
-        friendDistance = dis;
+        friendDistance = distance;
     }
 
     public void setFBImage(Renderer fbImage)
