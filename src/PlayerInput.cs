@@ -60,7 +60,7 @@ public class PlayerInput : MonoBehaviour
 		}
 	}
 
-	float firstTouch = -2000;
+	float firstTouchTime = -2000;
 	Vector3 firstTouchPos = Vector2.zero;
 
 	void Start() {
@@ -87,13 +87,13 @@ public class PlayerInput : MonoBehaviour
         if (Input.touchCount > 0)
         {
             // Only the first touch is read. Ended or cancelled phases count as a release.
-            Touch I = Input.GetTouch(0);
-            switch (I.phase)
+            Touch touch = Input.GetTouch(0);
+            switch (touch.phase)
             {
                 case TouchPhase.Began:
                 case TouchPhase.Moved:
                 case TouchPhase.Stationary:
-                    UpdateTouch(true, new Vector3(I.position.x, I.position.y, 0));
+                    UpdateTouch(true, new Vector3(touch.position.x, touch.position.y, 0));
                 break;
 
                 default:
@@ -127,7 +127,7 @@ public class PlayerInput : MonoBehaviour
                 {
                     case InputState.IDLE :
                         if (inputActive) {
-                            firstTouch = Time.timeSinceLevelLoad;
+                            firstTouchTime = Time.timeSinceLevelLoad;
                             firstTouchPos = touchPos;
                             _inputState = InputState.MOVE;
                         }
@@ -139,8 +139,8 @@ public class PlayerInput : MonoBehaviour
 
                     case InputState.MOVE :
                         if (inputActive) {
-                            float dStep = Vector2.SqrMagnitude(touchPos - firstTouchPos);
-                            if (dStep > SWIPE_THRESHOLD)
+                            float dragSqrDistance = Vector2.SqrMagnitude(touchPos - firstTouchPos);
+                            if (dragSqrDistance > SWIPE_THRESHOLD)
                             {
                                 // Once a swipe fires, the state is INACTIVE until release, so one
                                 // drag gives at most one gesture.
