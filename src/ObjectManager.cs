@@ -653,11 +653,11 @@ public class ObjectManager : MonoBehaviour
 		{
 			// Left lane always takes the left destination, right lane the right one. The middle
 			// lane picks a side at random and is forced onto that lane.
-			if( currentLane == 0 )
+			if( currentLane == (int)SegmentLane.LEFT )
 			{
 				currentArea = branchLeftArea;
 			}
-			else if( currentLane == 1 )
+			else if( currentLane == (int)SegmentLane.MIDDLE )
 			{
 				int dir = UnityEngine.Random.Range(0, 2) > 0 ? -1 : 1;
 
@@ -1015,15 +1015,15 @@ public class ObjectManager : MonoBehaviour
 		// second segment the buffer attaches to slot 2's middle lane.
 		if( spawnTutorialSegments & segmentCount > 2 )
 		{
-			refSpline = visibleSegments[2].Splines[1];
-			bufferSpline = bufferSegment.Splines[1];
+			refSpline = visibleSegments[2].Splines[(int)SegmentLane.MIDDLE];
+			bufferSpline = bufferSegment.Splines[(int)SegmentLane.MIDDLE];
 		}
 
 		// The buffer's first node is placed on the end of the reference spline.
 		position = refSpline.SegmentNodes[refSpline.SegmentCount].Position - (bufferSpline.SegmentNodes[0].Position - bufferSegment.transform.position);
 		bufferSegment.Spawn(position, orientation, false, false);
 
-		distanceSplineTrack += bufferSegment.Splines[1].Length;
+		distanceSplineTrack += bufferSegment.Splines[(int)SegmentLane.MIDDLE].Length;
 	}
 	void SpawnBufferPostShootingSegment(int index)
 	{
@@ -1050,7 +1050,7 @@ public class ObjectManager : MonoBehaviour
 		position = refSpline.SegmentNodes[refSpline.SegmentCount].Position - (bufferSpline.SegmentNodes[0].Position - bufferShootingSegment.transform.position);
 		bufferShootingSegment.Spawn(position, orientation, false, false);
 
-		distanceSplineTrack += bufferShootingSegment.Splines[1].Length;
+		distanceSplineTrack += bufferShootingSegment.Splines[(int)SegmentLane.MIDDLE].Length;
 	}
 	void PrintSegmentDebugInfo()
 	{
@@ -1103,13 +1103,13 @@ public class ObjectManager : MonoBehaviour
 			{
 				// The mirrored segment swaps left and right indices; the middle lane is
 				// unaffected.
-				if (currentLane == 0)
+				if (currentLane == (int)SegmentLane.LEFT)
 				{
-					currentLane = 2;
+					currentLane = (int)SegmentLane.RIGHT;
 				}
-				else if (currentLane == 2)
+				else if (currentLane == (int)SegmentLane.RIGHT)
 				{
-					currentLane = 0;
+					currentLane = (int)SegmentLane.LEFT;
 				}
 			}
 
@@ -1118,7 +1118,7 @@ public class ObjectManager : MonoBehaviour
 			{
 				// Shooting forces the middle lane and points the HUD at area 0 with the current
 				// arrows.
-				currentLane = 1;
+				currentLane = (int)SegmentLane.MIDDLE;
 				TargetManager.Instance.EnableTargets(true);
 				skyBox.GetComponent<MeshRenderer>().material = skyShooting;
 				Welderix.Util.MessageRouter.Instance.SendMessage(new PanelHUD.AreaUpdate(new Welderix.Util.Message.Header(), 0));
