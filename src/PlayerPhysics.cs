@@ -1338,7 +1338,7 @@ public class PlayerPhysics : MonoBehaviour
 
 		_splineSmooth = 0;
 		
-		ObjectManager.Instance.ForceLaneSwitch(1);
+		ObjectManager.Instance.ForceLaneSwitch((int)ObjectManager.SegmentLane.MIDDLE);
 		
 		// Outside branching segments the runner restarts near the end of the current segment in
 		// its run direction (0.97 forward, 0.03 reversed); in branching segments it restarts at
