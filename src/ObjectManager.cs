@@ -713,7 +713,7 @@ public class ObjectManager : MonoBehaviour
 		// 1 - Determine the furthest visible running segment in our array
 		for( int i = 0; i < visibleSegments.Length; i++ )
 		{
-			bool bContinueRecentTypeFind = true;
+			bool bStopSearch = true;
 
 			if( visibleSegments[i] != null && visibleSegmentTypes[i] != SegmentType.NONE )
 			{
@@ -721,12 +721,12 @@ public class ObjectManager : MonoBehaviour
 
 				if( visibleSegmentTypes[i] != SegmentType.BRANCHING )
 				{
-					bContinueRecentTypeFind = false;
+					bStopSearch = false;
 				}
 
 			}
 
-			if( bContinueRecentTypeFind )
+			if( bStopSearch )
 			{
 				break;
 			}
