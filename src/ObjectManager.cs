@@ -104,8 +104,8 @@ public class ObjectManager : MonoBehaviour
 	private		int									currentLane = INITIAL_LANE;
 	private		int									currentArea = INITIAL_AREA;
 	private		int									segmentCount = 0;
-	private		int									branchLeftLane = 0;	// left area
-	private		int									branchRightLane = 0;	// right area
+	private		int									branchLeftArea = 0;	// left area
+	private		int									branchRightArea = 0;	// right area
 	private		int									branchL = 0;
 	private		int									branchR = 0;
 
@@ -290,10 +290,10 @@ public class ObjectManager : MonoBehaviour
 		if(null != friendsScores)
 		{
 			int ind;
-			// The loop stops after GAMEPLAY_CHANGE_SHOOTING (10) friends with positive distance or
+			// The loop stops after 10 friends with positive distance or
 			// when the list is empty. Every pick is removed from friendsScores, so no friend is
 			// added twice, and the shared Leaderboard list is emptied of the picked entries.
-			for(int i = 0; i < GAMEPLAY_CHANGE_SHOOTING && friendsScores.Count > 0 ; )
+			for(int i = 0; i < 10 && friendsScores.Count > 0 ; )
 			{
 				ind = UnityEngine.Random.Range(0, friendsScores.Count);
 				if (friendsScores[ind].distance > 0)
@@ -452,11 +452,11 @@ public class ObjectManager : MonoBehaviour
 		InitializeObjects(prefabRoot + "JumpSlideHazards/", objectData.ContainsKey("HAZARD_JUMP_SLIDE")	  ? objectData["HAZARD_JUMP_SLIDE"] as List<object> : null, NUM_DISTRICTS, ref hazardJumpSlideObjs, parent);
 		InitializeObjects(prefabRoot + "NoJumpHazards/",    objectData.ContainsKey("HAZARD_NO_JUMP")		  ? objectData["HAZARD_NO_JUMP"]    as List<object> : null, NUM_DISTRICTS, ref hazardNoJumpObjs,	  parent);
 		InitializeObjects(prefabRoot + "SlideHazards/",     objectData.ContainsKey("HAZARD_SLIDE")		  ? objectData["HAZARD_SLIDE"]	    as List<object> : null, NUM_DISTRICTS, ref hazardSlideObjs,		  parent);
-		InitializeObjects(prefabRoot + "LaneHazards/",      objectData.ContainsKey("HAZARD_LANE")		  ? objectData["HAZARD_LANE"]       as List<object> : null, NUM_DISTRICTS-1, ref hazardLaneObjs,	  parent);
+		InitializeObjects(prefabRoot + "LaneHazards/",      objectData.ContainsKey("HAZARD_LANE")		  ? objectData["HAZARD_LANE"]       as List<object> : null, 2, ref hazardLaneObjs,	  parent);
 		InitializeObjects(prefabRoot + "Breakables/",		objectData.ContainsKey("BREAKABLE")			  ? objectData["BREAKABLE"]	        as List<object> : null, NUM_DISTRICTS, ref breakableObjs,		  parent);
-		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGET")			  ? objectData["TARGET"]		    as List<object> : null, NUM_DISTRICTS+2, ref targetObjs,		  parent);
-		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGETSTAND")		  ? objectData["TARGETSTAND"]		as List<object> : null, NUM_DISTRICTS-2, ref targetStandObjs,	  parent);
-		InitializeObjects(prefabRoot + "Collectibles/",		objectData.ContainsKey("COLLECTIBLE")		  ? objectData["COLLECTIBLE"]       as List<object> : null, NUM_DISTRICTS+9, ref collectibleObjs,    parent);
+		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGET")			  ? objectData["TARGET"]		    as List<object> : null, 5, ref targetObjs,		  parent);
+		InitializeObjects(prefabRoot + "Targets/",			objectData.ContainsKey("TARGETSTAND")		  ? objectData["TARGETSTAND"]		as List<object> : null, 1, ref targetStandObjs,	  parent);
+		InitializeObjects(prefabRoot + "Collectibles/",		objectData.ContainsKey("COLLECTIBLE")		  ? objectData["COLLECTIBLE"]       as List<object> : null, 12, ref collectibleObjs,    parent);
 		InitializeObjects(prefabRoot + "DistanceMarkers/",	objectData.ContainsKey("DISTANCEMARKER")	  ? objectData["DISTANCEMARKER"]    as List<object> : null, 1, ref distanceMarkerObjs, parent);
 		InitializeObjects(prefabRoot + "Powerups/",			objectData.ContainsKey("POWERUP")			  ? objectData["POWERUP"]		    as List<object> : null, ref powerupObjs,		  parent);
 
@@ -653,28 +653,28 @@ public class ObjectManager : MonoBehaviour
 		{
 			// Left lane always takes the left destination, right lane the right one. The middle
 			// lane picks a side at random and is forced onto that lane.
-			if( currentLane == 0 )
+			if( currentLane == (int)SegmentLane.LEFT )
 			{
-				currentArea = branchLeftLane;
+				currentArea = branchLeftArea;
 			}
-			else if( currentLane == 1 )
+			else if( currentLane == (int)SegmentLane.MIDDLE )
 			{
 				int dir = UnityEngine.Random.Range(0, 2) > 0 ? -1 : 1;
 
 				if( dir == -1 )
 				{
-					currentArea = branchLeftLane;
+					currentArea = branchLeftArea;
 				}
 				else
 				{
-					currentArea = branchRightLane;
+					currentArea = branchRightArea;
 				}
 
 				AttemptMove(dir, true);
 			}
 			else
 			{
-				currentArea = branchRightLane;
+				currentArea = branchRightArea;
 			}
 
 			changeSkybox();
@@ -713,7 +713,7 @@ public class ObjectManager : MonoBehaviour
 		// 1 - Determine the furthest visible running segment in our array
 		for( int i = 0; i < visibleSegments.Length; i++ )
 		{
-			bool bContinueRecentTypeFind = true;
+			bool bStopSearch = true;
 
 			if( visibleSegments[i] != null && visibleSegmentTypes[i] != SegmentType.NONE )
 			{
@@ -721,12 +721,12 @@ public class ObjectManager : MonoBehaviour
 
 				if( visibleSegmentTypes[i] != SegmentType.BRANCHING )
 				{
-					bContinueRecentTypeFind = false;
+					bStopSearch = false;
 				}
 
 			}
 
-			if( bContinueRecentTypeFind )
+			if( bStopSearch )
 			{
 				break;
 			}
@@ -1015,15 +1015,15 @@ public class ObjectManager : MonoBehaviour
 		// second segment the buffer attaches to slot 2's middle lane.
 		if( spawnTutorialSegments & segmentCount > 2 )
 		{
-			refSpline = visibleSegments[2].Splines[1];
-			bufferSpline = bufferSegment.Splines[1];
+			refSpline = visibleSegments[2].Splines[(int)SegmentLane.MIDDLE];
+			bufferSpline = bufferSegment.Splines[(int)SegmentLane.MIDDLE];
 		}
 
 		// The buffer's first node is placed on the end of the reference spline.
 		position = refSpline.SegmentNodes[refSpline.SegmentCount].Position - (bufferSpline.SegmentNodes[0].Position - bufferSegment.transform.position);
 		bufferSegment.Spawn(position, orientation, false, false);
 
-		distanceSplineTrack += bufferSegment.Splines[1].Length;
+		distanceSplineTrack += bufferSegment.Splines[(int)SegmentLane.MIDDLE].Length;
 	}
 	void SpawnBufferPostShootingSegment(int index)
 	{
@@ -1050,7 +1050,7 @@ public class ObjectManager : MonoBehaviour
 		position = refSpline.SegmentNodes[refSpline.SegmentCount].Position - (bufferSpline.SegmentNodes[0].Position - bufferShootingSegment.transform.position);
 		bufferShootingSegment.Spawn(position, orientation, false, false);
 
-		distanceSplineTrack += bufferShootingSegment.Splines[1].Length;
+		distanceSplineTrack += bufferShootingSegment.Splines[(int)SegmentLane.MIDDLE].Length;
 	}
 	void PrintSegmentDebugInfo()
 	{
@@ -1067,8 +1067,8 @@ public class ObjectManager : MonoBehaviour
 		// safety Check 1: If a spawn is attempted on the same active segment, just despawn
 		visibleSegments[0].Despawn();
 
-		// Set up a termination flag to kill the next queue if any mutation glitch is to occur
-		bool bGlitchTerminator = segmentsReversed[0];
+		// Remember whether the leaving segment was reversed, so the lane can be mirrored after the shift
+		bool bWasReversed = segmentsReversed[0];
 		bool bCleanEndingFlag = true;
 
 		// Look ahead at best segment choice chosen in such directions
@@ -1099,17 +1099,17 @@ public class ObjectManager : MonoBehaviour
 			}
 
 			// Run a check if the player's lane needs a direction change
-			if (bGlitchTerminator != segmentsReversed[0])
+			if (bWasReversed != segmentsReversed[0])
 			{
 				// The mirrored segment swaps left and right indices; the middle lane is
 				// unaffected.
-				if (currentLane == 0)
+				if (currentLane == (int)SegmentLane.LEFT)
 				{
-					currentLane = 2;
+					currentLane = (int)SegmentLane.RIGHT;
 				}
-				else if (currentLane == 2)
+				else if (currentLane == (int)SegmentLane.RIGHT)
 				{
-					currentLane = 0;
+					currentLane = (int)SegmentLane.LEFT;
 				}
 			}
 
@@ -1118,7 +1118,7 @@ public class ObjectManager : MonoBehaviour
 			{
 				// Shooting forces the middle lane and points the HUD at area 0 with the current
 				// arrows.
-				currentLane = 1;
+				currentLane = (int)SegmentLane.MIDDLE;
 				TargetManager.Instance.EnableTargets(true);
 				skyBox.GetComponent<MeshRenderer>().material = skyShooting;
 				Welderix.Util.MessageRouter.Instance.SendMessage(new PanelHUD.AreaUpdate(new Welderix.Util.Message.Header(), 0));
@@ -1176,19 +1176,19 @@ public class ObjectManager : MonoBehaviour
 			return;
 		}
 
-		float ctr = 0f;
+		float lengthAhead = 0f;
 		for (int i = 0; i < segmentIndex; i++)
 		{
 			if (visibleSegments[i] != null)
 			{
-				ctr += visibleSegments[i].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
+				lengthAhead += visibleSegments[i].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
 			}
 		}
 
 		// The track restarts from the player's current distance plus the lengths of all segments
 		// ahead of this one, which resyncs it after branches or buffers. It measures along the
 		// middle lane.
-		distanceSplineTrack = _player.UnitDistance + ctr;
+		distanceSplineTrack = _player.UnitDistance + lengthAhead;
 		float prevSplineTrack = distanceSplineTrack;
 		distanceSplineTrack += visibleSegments[segmentIndex].Splines[(int)ObjectManager.SegmentLane.MIDDLE].Length;
 
@@ -1293,31 +1293,31 @@ public class ObjectManager : MonoBehaviour
 
 	void pickDistrict()
 	{
-		// Each area branches to the other two. branchLeftLane and branchRightLane are area
+		// Each area branches to the other two. branchLeftArea and branchRightArea are area
 		// indices, while branchL and branchR are the district numbers shown in the HUD.
 		switch (currentArea)
 		{
 			case 1:
-				branchLeftLane = 2;
-				branchRightLane = 3;
+				branchLeftArea = 2;
+				branchRightArea = 3;
 				branchL = 5;
 				branchR = 12;
 				break;
 			case 2:
-				branchLeftLane = 1;
-				branchRightLane = 3;
+				branchLeftArea = 1;
+				branchRightArea = 3;
 				branchL = 4;
 				branchR = 12;
 				break;
 			case 3:
-				branchLeftLane = 1;
-				branchRightLane = 2;
+				branchLeftArea = 1;
+				branchRightArea = 2;
 				branchL = 4;
 				branchR = 5;
 				break;
 			default:
-				branchLeftLane = 0;
-				branchRightLane = 0;
+				branchLeftArea = 0;
+				branchRightArea = 0;
 				branchL = 0;
 				branchR = 0;
 				break;
@@ -1518,7 +1518,7 @@ public class ObjectManager : MonoBehaviour
 		{
 			case Collectible.CollectibleType.SPARK_BRONZE:
 				// Collectible variations index the shared row in the order bronze, silver, gold,
-				// then the nine materials, which matches the NUM_DISTRICTS+9 = 12 variations
+				// then the nine materials, which matches the 12 variations
 				// allocated at load time.
 				objs = collectibleObjs[NUM_DISTRICTS, 0].ToArray();
 				break;
@@ -1550,9 +1550,7 @@ public class ObjectManager : MonoBehaviour
 				objs = collectibleObjs[NUM_DISTRICTS, 9].ToArray();
 				break;
 			case Collectible.CollectibleType.MATERIAL_RUE:
-				// GAMEPLAY_CHANGE_SHOOTING is 10 here, so this is variation index 10 of the shared
-				// row.
-				objs = collectibleObjs[NUM_DISTRICTS, GAMEPLAY_CHANGE_SHOOTING].ToArray();
+				objs = collectibleObjs[NUM_DISTRICTS, 10].ToArray();
 				break;
 			case Collectible.CollectibleType.MATERIAL_KATNISS:
 				objs = collectibleObjs[NUM_DISTRICTS, 11].ToArray();
@@ -1581,12 +1579,12 @@ public class ObjectManager : MonoBehaviour
 
 
 
-		int rnd1 = RoboRandom.Range(0, 3);
-		// rnd2 is drawn across the sum of the three percents, so they act as relative weights and
+		int rarePick = RoboRandom.Range(0, 3);
+		// rarityRoll is drawn across the sum of the three percents, so they act as relative weights and
 		// need not add to 100. Common and uncommon materials depend on currentArea; rare ones are
-		// picked uniformly by rnd1.
-		float rnd2 = RoboRandom.Range(0.0f, (LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT + LiveTuning.LT_SPAWN_RARE_PERCENT));
-		if (rnd2 < LiveTuning.LT_SPAWN_COMMON_PERCENT)
+		// picked uniformly by rarePick.
+		float rarityRoll = RoboRandom.Range(0.0f, (LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT + LiveTuning.LT_SPAWN_RARE_PERCENT));
+		if (rarityRoll < LiveTuning.LT_SPAWN_COMMON_PERCENT)
 		{
 			switch (currentArea)
 			{
@@ -1602,7 +1600,7 @@ public class ObjectManager : MonoBehaviour
 
 			}
 		}
-		else if (rnd2 < LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT)
+		else if (rarityRoll < LiveTuning.LT_SPAWN_COMMON_PERCENT + LiveTuning.LT_SPAWN_UNCOMMON_PERCENT)
 		{
 			switch (currentArea)
 			{
@@ -1619,7 +1617,7 @@ public class ObjectManager : MonoBehaviour
 		}
 		else
 		{
-			switch (rnd1)
+			switch (rarePick)
 			{
 				case 0:
 					spawnType = Collectible.CollectibleType.MATERIAL_RUE;
