@@ -1937,7 +1937,7 @@ public class PlayerPhysics : MonoBehaviour
 			
 			// The runner is pinned 0.53 above the spline point; SnapToGround is not called, so
 			// _isOnGround stays true and Ground never changes to Air by itself.
-			Owner.position = new Vector3(Owner.splinePos.x, Owner.splinePos.y + 0.53f, Owner.splinePos.z);;
+			Owner.position = new Vector3(Owner.splinePos.x, Owner.splinePos.y + 0.53f, Owner.splinePos.z);
 			Owner.rotation = Owner._splineRot;
 
 			HandleForwardCollision();
